@@ -1,0 +1,40 @@
+/// <summary>
+/// Values are explicit and run without gaps from 101 to 133, so changing one changes the integer
+/// that any stored or compared value refers to.
+/// </summary>
+public enum AchievementType
+{
+	TotalBonesX1 = 101,
+	TotalBonesX2 = 102,
+	TotalBonesX3 = 103,
+	TotalBonesX4 = 104,
+	BonesForRoundX1 = 105,
+	BonesForRoundX2 = 106,
+	BonesForRoundX3 = 107,
+	BonesForRoundX4 = 108,
+	SurvivalX1 = 109,
+	SurvivalX2 = 110,
+	SurvivalX3 = 111,
+	SurvivalX4 = 112,
+	RankGetX1 = 113,
+	RankGetX2 = 114,
+	RankGetX3 = 115,
+	RankGetX4 = 116,
+	DoNotTouchNoARX1 = 117,
+	DoNotTouchNoARX2 = 118,
+	DoNotTouchNoARX3 = 119,
+	DoNotTurnCameraNoAR = 120,
+	BlowEmUpX1 = 121,
+	BlowEmUpX2 = 122,
+	BlowEmUpX3 = 123,
+	UseAllBonuses = 124,
+	FullMagnetUpgrade = 125,
+	FullBalloonsUpgrade = 126,
+	FullBoneMultiplierUpgrade = 127,
+	FullScoreMultiplierUpgrade = 128,
+	FullShieldUpgrade = 129,
+	FullSlowMoUpgrade = 130,
+	FullSpeedBoosterUpgrade = 131,
+	FullMedkitUpgrade = 132,
+	MaxLivesUpgrade = 133,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ClosePopupScript : MonoBehaviour {
+	
+	public void OnClose()
+	{
+		gameObject.SetActive(false);
+	}
+}

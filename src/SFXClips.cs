@@ -1,0 +1,26 @@
+/// <summary>
+/// Values run from Click at 0 to Siren at 19, so declared order fixes each integer.
+/// </summary>
+public enum SFXClips
+{
+	Click,
+	Buying,
+	Bang1,
+	Bang2,
+	Bang3,
+	Paralizing,
+	RocketExplosion,
+	BombExplosion,
+	CatchBone,
+	CatchBonus,
+	AppearBone,
+	AppearBonus,
+	JetPack,
+	GameOver,
+	NewRank,
+	WallsTouch1,
+	WallsTouch2,
+	WallsTouch3,
+	Warning,
+	Siren,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SaveFilesHandler : MonoBehaviour 
+{
+	public void DeleteAllPlayerPrefs()
+	{
+		PlayerPrefs.DeleteAll ();
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Values are 0, 1 and 2 in declared order, so reordering changes them.
+/// </summary>
+public enum ShopBonesType
+{
+	HANDFULOFBONES,
+	BAGOFBONES,
+	VAULTOFBONES,
+}
