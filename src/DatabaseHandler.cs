@@ -51,12 +51,15 @@ public class Level
     }
     [SQLite.Column("coin_bonus_count")]public int CoinBonusCount {get; set;}
     [SQLite.Column("bone_bonus_count")]public int BoneBonusCount {get; set;}
+    private string _scoresTemp;
     /// <summary>
     /// Parses "index value" pairs, e.g. "0 120 3 450" sets Scores[0]=120 and Scores[3]=450;
     /// unlisted slots stay 0. An index outside 0..6 or a non-number throws.
     /// </summary>
     [SQLite.Column("scores")]public string scoresTemp {
+        get { return _scoresTemp; }
         set {
+            _scoresTemp = value;
             Scores = new int[7];
             for (int i = 0; i < Scores.Length; i++)
                 Scores[i] = 0;
@@ -73,12 +76,15 @@ public class Level
     }
     [SQLite.Column("three_stars_time")]public float ThreeStarsTime {get; set;}
     [SQLite.Column("two_stars_time")]public float TwoStarsTime {get; set;}
+    private string _spawnsListTemp;
     /// <summary>
     /// Space-separated flags, one per spawn type: "1" becomes true, any other number false, e.g. "1
     /// 0 1" gives true,false,true.
     /// </summary>
     [SQLite.Column("spawn_objects")]public string spawnsListTemp {
+        get { return _spawnsListTemp; }
         set {
+            _spawnsListTemp = value;
             AvailableSpawns = new List<bool> ();
             if (value != null) {
                 string[] items = value.Split (' ');
@@ -100,12 +106,15 @@ public class Level
     [SQLite.Column("fuel_speed_move")]public float FuelSpeedMove {get; set;}
     [SQLite.Column("fuel_per_bone")]public float FuelPerBone{ get; set; }
     [SQLite.Column("rotate_area")]public int RotateArea {get; set;}
+    private string _iconIdsTemp;
     /// <summary>
     /// Space-separated icon ids in order; a null column gives an empty list, and a double space
     /// gives an empty token that makes int.Parse throw.
     /// </summary>
     [SQLite.Column("message_icon")]public string iconIdsTemp {
+        get { return _iconIdsTemp; }
         set {       
+            _iconIdsTemp = value;
             this.IconIds = new List<int> ();
             if (value != null) {
                 string[] items = value.Split (' ');
@@ -121,12 +130,15 @@ public class Level
     public List<bool> AvailableSpawns { get; set;}
 
     [SQLite.Column("level_time")]public int LevelTime {get; set;}
+    private string _prizesTemp;
     /// <summary>
     /// Pairs are "count id", so "3 7 1 2" gives PrizeCounts {3,1} and PrizeIds {7,2}; both lists
     /// always have the same length.
     /// </summary>
     [SQLite.Column("prizes")]public string prizesTemp {
+        get { return _prizesTemp; }
         set {
+            _prizesTemp = value;
             this.PrizeCounts = new List<int> ();
             this.PrizeIds = new List<int> ();
             if (value != null) {
@@ -171,12 +183,15 @@ public class Rank
     [SQLite.Column("rank")]public int Index { get; set; }
     [SQLite.Column("bones_count")]public int BonesCount { get; set; }
     [SQLite.Column("bonuses_count")]public int BonusesCount { get; set; }
+    private string _bonusesListTemp;
     /// <summary>
     /// Negative values are skipped and the rest are shifted down by one, so "0 2 -1" gives {-1, 1}.
     /// Unlike Level, a null column throws here.
     /// </summary>
     [SQLite.Column("available_bonuses")]public string bonusesListTemp {
+        get { return _bonusesListTemp; }
         set {
+            _bonusesListTemp = value;
             AvailableBonuses = new List<int> ();
             string[] items = value.Split (' ');
             foreach (string item in items) {
@@ -186,8 +201,11 @@ public class Rank
             }
         }
     }
+    private string _spawnsListTemp;
     [SQLite.Column("available_spawn_objects")]public string spawnsListTemp{
+        get { return _spawnsListTemp; }
         set {
+            _spawnsListTemp = value;
             AvailableSpawns = new List<bool> ();
             string[] items = value.Split (' ');
             foreach (string item in items) {
@@ -217,11 +235,14 @@ public class ShopItem {
     [SQLite.Column("description_ru")]public string RuDescription { get; set; }
     [SQLite.Column("from_level")]public int FromLevel { get; set; }
     [SQLite.Column("section_id")]public int SectionId { get; set; }
+    private string _ids;
     /// <summary>
     /// Space-separated item ids; a null column throws.
     /// </summary>
     [SQLite.Column("ids")]public string Ids {
+        get { return _ids; }
         set {
+            _ids = value;
             Items = new List<int> ();
             string[] values = value.Split (' ');
             foreach (string item in values) {
@@ -251,11 +272,14 @@ public class ShopUpgrade
     [SQLite.Column("icon_name")]public string IconName{ get; set; }
     [SQLite.Column("name")]public string Name{ get; set; }
     [SQLite.Column("level_count")]public int LevelCount{ get; set; }
+    private string _priceValues;
     /// <summary>
     /// One price per upgrade step, space-separated; a null column throws.
     /// </summary>
     [SQLite.Column("prices")]public string PriceValues{ 
+        get { return _priceValues; }
         set {
+            _priceValues = value;
             Prices = new List<int> ();
             string[] items = value.Split (' ');
             foreach (string item in items) {

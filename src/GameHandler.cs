@@ -1722,7 +1722,7 @@ public class GameHandler : MonoBehaviour {
       OnNextGravityTutorialStep();
     }
 
-    if (t != BatteryType.PLAIN) { // Если специальные батарейки
+    if (t != BatteryType.SIMPLE) { // Если специальные батарейки
       _specialBatteriesCount++;
     }
 

@@ -22,17 +22,21 @@ public class GameSegment
     [Column("time")]
     public float Time { get; set; }
 
+    private int _bonesTemp;
     [Column("create_bones")]
     public int bonesTemp
     {
+        get { return _bonesTemp; }
         // Only 1 means true; any other value counts as false.
-        set { CreateBonesFlag = value == 1 ? true : false; }
+        set { _bonesTemp = value; CreateBonesFlag = value == 1 ? true : false; }
     }
 
+    private int _bonusesTemp;
     [Column("create_bonuses")]
     public int bonusesTemp
     {
-        set { CreateBonusesFlag = value == 1 ? true : false; }
+        get { return _bonusesTemp; }
+        set { _bonusesTemp = value; CreateBonusesFlag = value == 1 ? true : false; }
     }
 
     [Column("spawn_multiplier_type")]

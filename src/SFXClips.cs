@@ -1,5 +1,5 @@
 /// <summary>
-/// Values run from Click at 0 to Siren at 19, so declared order fixes each integer.
+/// Values run from Click at 0 to RockCollision at 21, so declared order fixes each integer.
 /// </summary>
 public enum SFXClips
 {
@@ -23,4 +23,6 @@ public enum SFXClips
 	WallsTouch3,
 	Warning,
 	Siren,
+	AsteroidExplosion,
+	RockCollision,
 }

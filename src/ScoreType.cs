@@ -1,5 +1,5 @@
 /// <summary>
-/// Values run 0 to 6, with TRIPLE_COMBOS last at 6, in declared order.
+/// Values run 0 to 7 in declared order; LIFES at 7 follows the six goal slots.
 /// </summary>
 public enum ScoreType
 {
@@ -10,4 +10,5 @@ public enum ScoreType
 	COMBOS,
 	GRAVITY,
 	TRIPLE_COMBOS,
+	LIFES,
 }

@@ -1,0 +1,32 @@
+// Shared test helpers: every test gets a fresh engine stand-in and its own persistent data folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string PersistentPath;
+
+        protected GameTest()
+        {
+            PersistentPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(PersistentPath);
+            Application.persistentDataPath = PersistentPath;
+            // The build output holds the data file (src/gamedata), read as the package's asset.
+            Application.dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
+            Engine.Reset();
+        }
+
+        public virtual void Dispose()
+        {
+            Engine.Reset();
+            try { Directory.Delete(PersistentPath, true); } catch (IOException) { }
+        }
+    }
+}
