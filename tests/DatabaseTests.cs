@@ -87,7 +87,7 @@ namespace Tests
                 Assert.Equal(level.BonesCount, bones);
                 Assert.InRange(level.SpecialBatteriesCount, 0, bones);
                 Assert.InRange(level.Scores[0], 0, bones);
-                Assert.True(level.Scores.Any(s => s > 0));
+                Assert.Contains(level.Scores, s => s > 0);
                 Assert.InRange(level.GravityCount, 0, Count(db, id, SpaceObjectType.ASTEROID));
                 Assert.InRange(level.BoneBonusCount, 0, Count(db, id, SpaceObjectType.BONUS));
                 specialPerStage[Array.FindIndex(log.RepairStage, b => id < b)] += level.SpecialBatteriesCount;
@@ -172,7 +172,7 @@ namespace Tests
             Assert.Equal(UpgradeIds, upgrades.Select(u => u.Id));
             Assert.All(upgrades, u => Assert.Equal(u.LevelCount, u.Prices.Count));
 
-            Assert.Equal(Enum.GetValues(typeof(AchievementType)).Cast<int>(), db.GetAchievementsData().Select(a => a.Id));
+            Assert.Equal(Enum.GetValues(typeof(AchievementType)).Cast<AchievementType>().Select(a => (int)a), db.GetAchievementsData().Select(a => a.Id));
             Assert.All(db.GetAchievementsData(), a => Assert.True(a.Rank >= 1));
             Assert.All(db.GetPreGameHintsData(), h => Assert.False(string.IsNullOrEmpty(h.Hint) || string.IsNullOrEmpty(h.RuHint)));
             Assert.NotEmpty(db.GetPreGameHintsData());
