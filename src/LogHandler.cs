@@ -161,7 +161,7 @@ public class LogHandler : MonoBehaviour {
 				PromoHandler = gameObject.AddComponent<PromoCodesScript>();
 			}
 
-			ResetClock();
+			SetClock(UnixNow());
 			Load();
 			// Energy restored while the game was closed.
 			RestoreEnergy();
@@ -189,7 +189,8 @@ public class LogHandler : MonoBehaviour {
 		}
 		else
 		{
-			ResetClock();
+			// Time passed in the background; the clock never goes back.
+			SetClock(Math.Max(UnixNow(), CurrentTime));
 			RestoreEnergy();
 		}
 	}
@@ -265,6 +266,12 @@ public class LogHandler : MonoBehaviour {
 			SaveEnergyTime();
 			ChangeEnergyTimersState(true);
 		}
+		// A device clock set back would otherwise hold the restore until it caught up.
+		if(EnergyTime > CurrentTime)
+		{
+			EnergyTime = CurrentTime;
+			SaveEnergyTime();
+		}
 
 		if(CurrentEnergy < MAX_ENERGY && CurrentTime - EnergyTime >= ENERGY_RESTORE_SECONDS)
 		{
@@ -300,10 +307,15 @@ public class LogHandler : MonoBehaviour {
 		}
 	}
 
-	private void ResetClock()
+	private void SetClock(double unixTime)
 	{
-		_clockStartUnixTime = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+		_clockStartUnixTime = unixTime;
 		_clockStartRealtime = Time.realtimeSinceStartup;
+	}
+
+	private static double UnixNow()
+	{
+		return (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 	}
 
 	/// <summary>

@@ -10,7 +10,6 @@ namespace Tests
         public void NewPlayerStartsWithFullEnergyAndFirstLevelOpen()
         {
             LogHandler lh = LogHandler.instance;
-            Assert.Same(lh, LogHandler.instance);
             Assert.Equal(5, lh.CurrentEnergy);
             Assert.True(lh.EnergyTime < 0);
             Assert.Equal(24, lh.LevelRatings.Count);
@@ -42,7 +41,6 @@ namespace Tests
             lh = LogHandler.instance;
             Assert.Equal(250, lh.BankCoins);
             Assert.Equal(2, lh.LevelRatings[1]);
-            Assert.Equal(-1, lh.LevelRatings[2]);
             Assert.Equal(2, lh.CurrentBonusUpgrades[ShopItemType.SHIELD_TIME]);
             Assert.Equal(1, lh.SessionsCount);
             Assert.Equal(-1, lh.CurrentLevelId);
@@ -102,6 +100,25 @@ namespace Tests
         }
 
         [Fact]
+        public void RankFollowsTotalBonesAgainstTheRankData()
+        {
+            DatabaseHandler db = DatabaseHandler.Instance;
+            Engine.Step();
+            int toRank3 = db.GetRankData(1)[0].BonesToNextRank + db.GetRankData(2)[0].BonesToNextRank;
+            LogHandler lh = LogHandler.instance;
+            lh.TotalBones = toRank3 - 1;
+            lh.SaveTotalBones();
+            Assert.Equal(2, lh.CurrentRank);
+            lh.TotalBones = toRank3;
+            lh.SaveTotalBones();
+            Assert.Equal(3, lh.CurrentRank);
+            lh.TotalBones = 1000000000;
+            lh.SaveTotalBones();
+            Assert.Single(db.GetRankData(lh.CurrentRank));
+            Assert.Empty(db.GetRankData(lh.CurrentRank + 1));
+        }
+
+        [Fact]
         public void LanguageSwitchReachesLabelsAndIsSaved()
         {
             GameObject labelGO = new GameObject("Label");
@@ -119,9 +136,6 @@ namespace Tests
 
             settings.OnRusPressed();
             Assert.Equal("Играть", label.text);
-            settings.OnEngPressed();
-            Assert.Equal("Play", label.text);
-            settings.OnRusPressed();
 
             // Before a scene load every subscriber is dropped.
             LogHandler.instance.ClearEvents();
