@@ -11,6 +11,8 @@ public static class MenuScene
 {
 	public static void Build()
 	{
+		// The persistent LogHandler comes first (a new one wakes before the menu reads it).
+		int[] stages = LogHandler.instance.RepairStage;
 		GameObject root = new GameObject("UI Root");
 		MenuHandler m = root.AddComponent<MenuHandler>();
 
@@ -58,6 +60,7 @@ public static class MenuScene
 		for (int i = 0; i < 5; i++) m.EnergyLabel.Bars[i] = Wiring.Child(m.EnergyLabel.gameObject, "Bar" + i);
 		m.EnergyTimer = Wiring.Add<EnergyTimerScript>(Wiring.Child(main, "EnergyTimerGroup"), "EnergyTimer");
 		m.EnergyTimer.gameObject.AddComponent<UILabel>();
+		m.EnergyTimer.transform.parent.gameObject.SetActive(false);
 		RankContainerScript rank = Wiring.Add<RankContainerScript>(main, "RankContainer");
 		rank.RankInfoLabel = Wiring.Add<UILabel>(rank.gameObject, "RankInfo");
 		rank.RankInfoLabel.gameObject.AddComponent<TweenAlpha>();
@@ -111,7 +114,6 @@ public static class MenuScene
 		// Level map: four segment buttons, four segments whose levels follow RepairStage.
 		GameObject global = Box(m.GlobalLevelsPanel), levels = Box(m.LevelPanel);
 		levels.AddComponent<LevelPanelScript>();
-		int[] stages = LogHandler.instance.RepairStage;
 		m.LevelsSegments = new LevelsSegmentScript[4];
 		m.LevelsSegmentButtons = new LevelsSegmentButtonScript[4];
 		m.LevelIconsContainers = new GameObject[4];
@@ -135,6 +137,7 @@ public static class MenuScene
 
 		Wiring.FillAll(root);
 		foreach (UITweener t in root.GetComponentsInChildren<UITweener>(true)) t.enabled = false;
+		foreach (RepairButtonScript r in root.GetComponentsInChildren<RepairButtonScript>(true)) r.Deactivate();
 		Hide(m.RepairPopup, m.NewSegmentPopup, m.EndGamePopup, m.LockedSegmentPopup, m.BuyEnergyPopup, m.BuyCharPopup,
 			m.BuyCharNoMoneyPopup, m.ARForbiddenPopup, m.SoonLabel, repair.Lightning, shop.AcceptBonesPopup, shop.AcceptCoinsPopup,
 			shop.NotEnoughMoneyPopup, shop.NoConnectionPopup, m.PromoPopup.SendPopup, m.PromoPopup.ErrorPopup,

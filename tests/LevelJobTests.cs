@@ -1,0 +1,497 @@
+// The level jobs (JOBS.md J27-J41), each played from the start's NoARGameSceneBone through the
+// game's own scripts: hints, shop rows and popups are tapped, control buttons held and the camera
+// slider dragged as a player would; the engine stand-in's frames and physics do the rest.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class LevelJobTests : GameTest
+    {
+        static GameHandler GH => GameHandler.Instance;
+        static LogHandler LH => LogHandler.instance;
+        static Transform Belka => GH.Belka.transform;
+
+        static T Get<T>(object o, string field) =>
+            (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+        static float Fuel => Get<float>(GH, "_currentFuel");
+
+        static void Run(float seconds, float dt = 1f / 30f)
+        {
+            for (float t = 0; t < seconds - 1e-4f; t += dt) Engine.Step(dt);
+        }
+
+        static void Tap(GameObject go) => Assert.True(UICamera.Tap(go, Vector2.zero), go.name);
+        static GameObject Button(Component popup, string path) => popup.transform.Find(path).gameObject;
+
+        /// <summary>Opens a level as the menu does, with earlier levels passed.</summary>
+        static void Open(int level, int character = 0)
+        {
+            GameStart.Register();
+            for (int i = 0; i < level; i++) LH.LevelRatings[i] = 3;
+            LH.LevelRatings[level] = Math.Max(LH.LevelRatings[level], 0);
+            LH.CurrentLevelId = level;
+            LH.CurrentCharacterId = character;
+            GameStart.Load("NoARGameSceneBone");
+            Engine.Step();
+        }
+
+        /// <summary>Closes the level's hint; levels 0-2 launch at once, later ones open the start shop.</summary>
+        static void CloseHint()
+        {
+            Assert.True(GH.HintPopup.gameObject.activeSelf);
+            Tap(GH.HintPopup.OkButtonTween.gameObject);
+        }
+
+        /// <summary>Opens a level, closes the hint, starts from the shop if it shows, and waits for the take-off.</summary>
+        static void Launch(int level, int character = 0)
+        {
+            if (level > 2) LH.LevelRatings[level] = 1;
+            Open(level, character);
+            CloseHint();
+            if (level > 2) Tap(GH.StartShopHandler.StartButton);
+            Run(1.2f);
+            Assert.True(GH.GameStarted);
+        }
+
+        /// <summary>Taps away any hint that pauses the flight (the mini hint's button opens after its tween).</summary>
+        static void CloseHints()
+        {
+            if (GH.HintPopup.gameObject.activeSelf) Tap(GH.HintPopup.OkButtonTween.gameObject);
+            if (GH.MiniHintPopup.gameObject.activeSelf) UICamera.Tap(GH.MiniHintPopup.OkButtonTween.gameObject, Vector2.zero);
+        }
+
+        static readonly Dictionary<ControllerScript, bool> held = new Dictionary<ControllerScript, bool>();
+
+        static void Hold(ControllerScript button, bool down)
+        {
+            int id = 10 + (int)button.name[0];
+            bool was = button.IsPressed;
+            if (down && !was) UICamera.Press(button.gameObject, Vector2.zero, id);
+            if (!down && was) UICamera.Release(id);
+            held[button] = down;
+        }
+
+        static void ReleaseAll()
+        {
+            foreach (var b in held.Keys.ToList()) Hold(b, false);
+        }
+
+        /// <summary>Flies with the arrow buttons to a point: sideways, a tap on Stop, then forward until done.</summary>
+        static void FlyTo(Vector3 target, Func<bool> done, float timeout = 12f)
+        {
+            bool aligned = false;
+            for (float t = 0; t < timeout && !done(); t += 1f / 30f)
+            {
+                CloseHints();
+                Vector3 d = target - Belka.position;
+                if (!aligned && Mathf.Abs(d.x) < 0.12f)
+                {
+                    aligned = true;
+                    ReleaseAll();
+                    Tap(GH.StopButton.gameObject);
+                }
+                Hold(GH.RightButton, !aligned && d.x > 0);
+                Hold(GH.LeftButton, !aligned && d.x < 0);
+                Hold(GH.ForwardButton, aligned && d.z > 0);
+                Hold(GH.BackButton, aligned && d.z < 0);
+                Engine.Step();
+            }
+            ReleaseAll();
+            Assert.True(done(), "flight to " + target + " at " + Belka.position + " paused " + GH.GamePaused + " mini " + GH.MiniHintPopup.gameObject.activeSelf + " hint " + GH.HintPopup.gameObject.activeSelf + " " + GH.GameStarted + GH.GameEnded + Get<bool>(GH, "_isGameOver") + " scores " + string.Join(",", GH.Scores) + " kin " + GH.Belka.rigidbody.isKinematic + " v " + GH.Belka.rigidbody.velocity + " " + GH.LeftButton.IsPressed);
+        }
+
+        static List<BoneScript> Bones => UnityEngine.Object.FindObjectsOfType<BoneScript>().Where(b => b.IsLevelObject).OrderBy(b => b.transform.position.z).ToList();
+
+        /// <summary>Catches every battery of the level in order of distance, then flies into the opened portal.</summary>
+        static void CatchAllAndEnterPortal()
+        {
+            foreach (BoneScript b in Bones)
+            {
+                BoneScript bone = b;
+                FlyTo(bone.transform.position, () => bone == null);
+            }
+            PortalScript portal = Get<List<PortalScript>>(GH, "_levelPortals")[0];
+            FlyTo(portal.transform.position, () => Get<bool>(GH, "_levelIsPassed"));
+        }
+
+        /// <summary>Puts the character where a hazard or pickup is (the end of a flight) and lets physics meet them.</summary>
+        static void Meet(Component thing)
+        {
+            Belka.position = thing.transform.position;
+            Run(0.1f);
+        }
+
+        [Fact]
+        public void J27_LevelIsSetUpFromTheDatabase()
+        {
+            Open(3, 2);
+            // Verta's prefab under the play space, mirrored start position, level objects and goals.
+            Assert.StartsWith("Verta", GH.Belka.name);
+            Assert.Equal(GH.SpawnerHandler.transform.parent, Belka.parent);
+            Assert.Equal(5, Get<List<GameObject>>(GH, "_currentBones").Count);
+            Assert.Equal(3, Get<List<AsteroidScript>>(GH, "_levelAsteroids").Count);
+            Assert.Single(Get<List<PortalScript>>(GH, "_levelPortals"));
+            Assert.Equal(5, GH.BonesToCatch);
+            Assert.Equal(100f, GH.FuelCount);
+            Assert.NotNull(GameObject.Find("SpaceScene_1(Clone)"));
+            Assert.Equal("Galaxy 3", GH.HintPopup.LevelLabel.text);
+            Assert.Equal("5", GH.HintPopup.BonesCountLabels[0].text);
+            Assert.True(GH.GamePaused);
+        }
+
+        [Fact]
+        public void J28_BoosterShopSellsForBonesAndCoinsAndStartsWithThem()
+        {
+            LH.BankBones = 150; LH.BankCoins = 20;
+            Open(4);
+            CloseHint();
+            StartShopHandler shop = GH.StartShopHandler;
+            var rows = shop.ItemsGrid.GetComponentsInChildren<StartShopItemScript>();
+            StartShopItemScript life = rows.Single(r => r.Item.Items[0] == 112), magnet = rows.Single(r => r.Item.Items[0] == 100);
+            // The magnet is new on level 4: the start button waits until it is chosen.
+            Assert.False(shop.StartButton.activeSelf);
+            Tap(life.BuyButton.gameObject);
+            Tap(magnet.BuyButton.gameObject);
+            Assert.Equal(50, LH.BankBones);
+            Assert.Equal(15, LH.BankCoins);
+            Assert.Equal(1, LH.CurrentBonuses[12]);
+            Assert.Equal(1, LH.CurrentBonuses[0]);
+            Tap(life.ChooseButton.gameObject);
+            Tap(magnet.ChooseButton.gameObject);
+            Assert.True(shop.StartButton.activeSelf);
+            Tap(shop.StartButton);
+            Run(1.2f);
+            Assert.True(GH.GameStarted);
+            Assert.Equal(4, GH.PlayerLives);
+            Assert.Equal("4", GH.GameInterface.LivesLabel.text);
+            Assert.Single(GH.GameInterface.BonusContainer.GetComponentsInChildren<BoughtBonusScript>());
+            Assert.Equal(50, PlayerPrefs.GetInt("BankBones"));
+        }
+
+        [Fact]
+        public void J29_ClosingTheHintLaunchesTheFlight()
+        {
+            Open(1);
+            CloseHint();
+            Assert.False(GH.GameStarted);
+            Run(1.2f);
+            Assert.True(GH.GameStarted);
+            Assert.False(GH.Belka.rigidbody.isKinematic);
+            Assert.True(GH.SpawnerHandler.IsSpawning);
+            Assert.Equal("0 /3", GH.GameInterface.ScoreLabels[0].text);
+            Assert.Equal("3", GH.GameInterface.LivesLabel.text);
+            Assert.Equal(MusicClips.Flight1, AudioManager.instance.CurrentMusicClipName);
+            Assert.Contains("Start", GH.Belka.GetComponent<Animator>().Triggers);
+        }
+
+        [Fact]
+        public void J30_ButtonsAndSliderFlyTheCharacterAndFuelRunsDown()
+        {
+            Launch(6);
+            float start = Fuel;
+            Run(1f);
+            float idle = start - Fuel;
+            Assert.Equal(0.5f, idle, 2);
+            Hold(GH.ForwardButton, true);
+            Run(1f);
+            Hold(GH.ForwardButton, false);
+            Assert.Equal(2.5f, start - idle - Fuel, 1);
+            Assert.True(Belka.position.z > 0.5f);
+            Assert.Equal(Fuel.ToString("0.00"), GH.GameInterface.FuelBar.CountLabel.text);
+            // Dragging the camera slider to the right turns the camera joint about its up axis.
+            UICamera.Press(GH.CameraSlider.gameObject, new Vector2(400, 300), 1);
+            for (int i = 1; i <= 10; i++) { UICamera.Drag(new Vector2(400 + 20 * i, 300), 1); Engine.Step(); }
+            UICamera.Release(1);
+            Assert.NotEqual(0f, GH.CameraJoint.transform.eulerAngles.y);
+        }
+
+        [Fact]
+        public void J31_AimTurnsTheCameraToTheNearestBatteryAndResetTurnsItBack()
+        {
+            Launch(1);
+            Transform joint = GH.CameraJoint.transform;
+            Vector3 nearest = Bones.OrderBy(b => Vector3.Distance(b.transform.position, joint.position)).First().transform.position;
+            Tap(GH.GameInterface.TargetAimButton);
+            Run(1.2f);
+            Assert.True(Vector3.Angle(joint.forward, nearest - joint.position) < 2f);
+            Tap(GH.GameInterface.CameraResetButton);
+            Run(0.7f);
+            Assert.True(Vector3.Angle(joint.forward, Belka.forward) < 5f);
+        }
+
+        [Fact]
+        public void J32_J39_CatchingTheBatteriesOpensThePortalAndWinsTheLevel()
+        {
+            LH.BankBones = 10;
+            Launch(1);
+            CatchAllAndEnterPortal();
+            Assert.Equal(3, GH.Scores[0]);
+            Run(4.2f);
+            Assert.True(GH.GameEnded);
+            Assert.Equal(3, LH.LevelRatings[1]);
+            Assert.Equal(0, LH.LevelRatings[2]);
+            Assert.Equal(13, LH.BankBones);
+            Assert.Equal(2, LH.CurrentRepairCount[0]);
+            Assert.Equal(1, LH.CurrentBonuses[12]);
+            // The repair progress comes first, then the gift, then the end popup with the best score.
+            Assert.True(GH.RepProgressPopup.gameObject.activeSelf);
+            Assert.Equal("2/10", GH.RepProgressPopup.ProgressLabel.text);
+            Tap(GH.RepProgressPopup.OkButton);
+            if (GH.RatePopup.gameObject.activeSelf) Tap(Button(GH.RatePopup, "Later"));
+            Assert.True(GH.GiftsPopup.gameObject.activeSelf);
+            Tap(Button(GH.GiftsPopup, "Get"));
+            Assert.True(GH.EndGamePopup.gameObject.activeSelf);
+            Assert.Equal(3, LH.LevelBestScores[1]);
+            Assert.Equal("lamp_on", GH.EndGamePopup.EndGameLamps[2].spriteName);
+        }
+    
+        /// <summary>Closes what comes after a win (repair progress, rate, gifts) until the end popup shows.</summary>
+        static void ToEndPopup()
+        {
+            Run(4.2f);
+            if (GH.RepProgressPopup.gameObject.activeSelf) Tap(GH.RepProgressPopup.OkButton);
+            if (GH.RatePopup.gameObject.activeSelf) Tap(Button(GH.RatePopup, "Later"));
+            if (GH.GiftsPopup.gameObject.activeSelf) Tap(Button(GH.GiftsPopup, "Get"));
+            Assert.True(GH.EndGamePopup.gameObject.activeSelf);
+        }
+
+        /// <summary>Level 0: turn the camera with the slider, press arrows, then move and stop three times.</summary>
+        static void PlayTutorial()
+        {
+            Open(0);
+            Assert.Equal("Slide the screen to turn camera", GH.HintPopup.MessageLabel.text);
+            CloseHint();
+            Run(1.2f);
+            UICamera.Press(GH.CameraSlider.gameObject, new Vector2(400, 300), 1);
+            Vector2[] moves = { new Vector2(0, 20), new Vector2(20, 0), new Vector2(0, -20), new Vector2(-20, 0) };
+            Vector2 pos = new Vector2(400, 300);
+            foreach (Vector2 m in moves)
+                for (int i = 0; i < 3; i++) { pos += m; UICamera.Drag(pos, 1); Engine.Step(); }
+            UICamera.Release(1);
+            Assert.Equal("Press control buttons to move", GH.HintPopup.MessageLabel.text);
+            CloseHint();
+            for (int i = 0; i < 3; i++) Tap(GH.LeftButton.gameObject);
+            Assert.Equal("Start moving, then press the red button to stop", GH.HintPopup.MessageLabel.text);
+            CloseHint();
+            for (int i = 0; i < 3; i++)
+            {
+                Hold(GH.BackButton, true);
+                Run(0.1f);
+                Hold(GH.BackButton, false);
+                Tap(GH.StopButton.gameObject);
+            }
+        }
+
+        [Fact]
+        public void J33_HazardsCostLivesOrParalyse()
+        {
+            Launch(15);
+            Tap(GH.HintButton);
+            CloseHint();
+            Meet(UnityEngine.Object.FindObjectsOfType<BombScript>().Single());
+            Assert.Equal(2, GH.PlayerLives);
+            Run(3.4f);
+            Meet(UnityEngine.Object.FindObjectsOfType<RocketScript>().First(r => r.IsLevelObject));
+            Assert.Equal(1, GH.PlayerLives);
+            Run(3.4f);
+            Meet(UnityEngine.Object.FindObjectsOfType<CrystalScript>().Single());
+            Assert.True(GH.Belka.Parlyz.isPlaying, "hurt " + Get<bool>(GH.Belka, "_isHurt") + " lives " + GH.PlayerLives + " trig " + string.Join(",", GH.Belka.GetComponent<Animator>().Triggers) + " paused " + GH.GamePaused + " kin " + GH.Belka.rigidbody.isKinematic);
+            Run(3.1f);
+            Assert.True(GH.GameInterface.ParlyzIcon.gameObject.activeSelf);
+            // A flying asteroid takes a fifth of a life; a level asteroid does nothing.
+            AsteroidScript asteroid = null;
+            for (int i = 0; i < 600 && asteroid == null; i++) { Engine.Step(); asteroid = UnityEngine.Object.FindObjectsOfType<AsteroidScript>().FirstOrDefault(a => !a.IsLevelObject); }
+            Meet(asteroid);
+            Run(0.9f);
+            Assert.Equal(1, GH.PlayerLives);
+            Assert.Equal(0.8f, GH.GameInterface.LifeSprite.fillAmount, 3);
+            // Touching a border sparks on it.
+            Belka.localPosition = new Vector3(3.8f, 0f, 3f);
+            Run(0.1f);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.CompareTag("Border")), b => b.transform.childCount > 0);
+        }
+
+        [Fact]
+        public void J33_GravityFieldPullsAndCountsTowardTheGoal()
+        {
+            Launch(14);
+            AsteroidScript well = UnityEngine.Object.FindObjectsOfType<GravityScript>().Single().GetComponentInParent<AsteroidScript>();
+            Belka.position = well.transform.position + Vector3.left * 1.5f;
+            Run(0.2f);
+            Assert.Equal(1, GH.Scores[5]);
+            Assert.True(Vector3.Distance(Belka.position, well.transform.position) < 1.5f);
+        }
+
+        [Fact]
+        public void J34_SegmentSpawnsPausedRowWaves()
+        {
+            Launch(12);
+            SpawnerScript s = GH.SpawnerHandler;
+            Assert.Equal(SpawnShootType.PAUSE, s.CurrentSpawnShootType);
+            Assert.Equal(SpawnType.ROW, s.CurrentSpawnType);
+            Assert.Equal(2, Get<int>(s, "_multiplier"));
+            Assert.Equal(MusicClips.Danger, AudioManager.instance.CurrentMusicClipName);
+            Run(3f);
+            var wave = Get<List<GameObject>>(s, "_existingSpaceObjects");
+            Assert.NotEmpty(wave);
+            Assert.All(wave, o => Assert.Equal(Belka.parent, o.transform.parent));
+            Assert.All(wave, o => Assert.True(o.GetComponent<SpaceObjectScript>() is RocketScript || o.GetComponent<BonusScript>() != null || o.GetComponent<BoneScript>() != null));
+        }
+
+        [Fact]
+        public void J35_BonusesArePickedUpAndUsed()
+        {
+            LH.BankBones = 100;
+            LH.CurrentBonuses[5] = 1;
+            Open(6);
+            CloseHint();
+            var rows = GH.StartShopHandler.ItemsGrid.GetComponentsInChildren<StartShopItemScript>();
+            StartShopItemScript fuel = rows.Single(r => r.Item.Items[0] == 111), shield = rows.Single(r => r.Item.Items[0] == 105);
+            Tap(fuel.BuyButton.gameObject);
+            Tap(fuel.ChooseButton.gameObject);
+            Tap(shield.ChooseButton.gameObject);
+            Tap(GH.StartShopHandler.StartButton);
+            Run(1.2f);
+            Hold(GH.ForwardButton, true);
+            Run(3f);
+            Hold(GH.ForwardButton, false);
+            Assert.True(Fuel < 95f);
+            Meet(UnityEngine.Object.FindObjectsOfType<AddFuelScript>().Single());
+            Assert.Equal(100f, Fuel, 1);
+            Assert.Equal(1, LH.TotalBonuses);
+            Tap(GH.GameInterface.BonusContainer.GetComponentInChildren<BoughtBonusScript>().gameObject);
+            Assert.True(GH.Belka.ShieldIsOn);
+            Assert.Equal(0, LH.CurrentBonuses[5]);
+            Run(12f);
+            Assert.False(GH.Belka.ShieldIsOn);
+        }
+
+        [Fact]
+        public void J36_PauseResumeAndRestart()
+        {
+            Launch(1);
+            BoneScript first = Bones[0];
+            FlyTo(first.transform.position, () => first == null);
+            Assert.Equal(1, GH.Scores[0]);
+            Tap(GH.ResetButton);
+            Assert.True(GH.GamePaused);
+            Assert.False(GH.GameContainer.activeSelf);
+            float fuel = Fuel;
+            Run(1f);
+            Assert.Equal(fuel, Fuel);
+            Tap(Button(GH.PausePanel, "Container/Continue"));
+            Assert.False(GH.GamePaused);
+            Tap(GH.ResetButton);
+            Tap(Button(GH.PausePanel, "Container/Restart"));
+            Run(0.5f);
+            Assert.True(GH.GameStarted);
+            Assert.False(GH.GamePaused);
+            Assert.Equal(0, GH.Scores[0]);
+            Assert.Equal(3, Bones.Count);
+            Assert.True(Belka.localPosition.magnitude < 1e-3f);
+        }
+
+        [Fact]
+        public void J37_TutorialsAndHints()
+        {
+            PlayTutorial();
+            Assert.Equal(3, LH.LevelRatings[0]);
+            Assert.Equal(0, LH.LevelRatings[1]);
+            // Level 1: without turning the camera, the flight hint follows after 7 s.
+            Engine.Reset();
+            Launch(1);
+            Run(7.2f);
+            Assert.StartsWith("Fixik flies towards the direction of the camera", GH.HintPopup.MessageLabel.text);
+            Assert.True(GH.GamePaused);
+            // Level 17: the gravity tutorial shows the trajectory hint and looks at the grid.
+            Engine.Reset();
+            LH.LevelRatings[17] = 1;
+            Open(17);
+            CloseHint();
+            Tap(GH.StartShopHandler.StartButton);
+            Assert.StartsWith("Choose the trajectory", GH.MiniHintPopup.MessageLabel.text);
+            Assert.Equal(GH.LevelGridController.transform.parent, GH.CameraJoint.ObjectToFollow);
+            Assert.False(GH.StopButton.transform.parent.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void J38_LosingForFuelAndContinuingForBones()
+        {
+            LH.BankBones = 60;
+            Launch(6);
+            for (int i = 0; i < 400 && !GH.FailGamePopup.gameObject.activeSelf; i++) Engine.Step(0.5f);
+            FailGamePopupScript fail = GH.FailGamePopup;
+            Assert.True(fail.ByFuelLabel.activeSelf);
+            Assert.True(fail.ContinueContainer.activeSelf);
+            Assert.Equal(4, LH.CurrentEnergy);
+            GameObject cont = Button(fail, "ContinueContainer/Continue");
+            Assert.True(cont.activeInHierarchy, "popup " + fail.gameObject.activeInHierarchy + " cont " + fail.ContinueContainer.activeSelf + " parent " + fail.transform.parent.gameObject.activeInHierarchy);
+            Tap(cont);
+            Assert.Equal(10, LH.BankBones);
+            Run(4.7f);
+            Assert.False(GH.GameEnded);
+            Assert.False(GH.GamePaused);
+            Assert.InRange(Fuel, 48f, 50f);
+            Assert.Equal(3, GH.PlayerLives);
+        }
+
+        [Fact]
+        public void J38_OutOfTimeWithNoEnergyLeftRestoresEnergyForCoins()
+        {
+            LH.CurrentEnergy = 1;
+            LH.BankCoins = 10;
+            Launch(8);
+            for (int i = 0; i < 300 && !GH.FailGamePopup.gameObject.activeSelf; i++) Engine.Step(0.5f);
+            FailGamePopupScript fail = GH.FailGamePopup;
+            Assert.Equal(0, LH.CurrentEnergy);
+            Assert.False(fail.RetryButton.activeSelf);
+            Assert.True(fail.RestoreContainer.activeSelf);
+            Tap(Button(fail, "RestoreContainer/Restore"));
+            Assert.Equal(1, LH.CurrentEnergy);
+            Assert.Equal(0, LH.BankCoins);
+            Run(4.7f);
+            Assert.False(GH.GameEnded);
+            Assert.Equal("120", GH.GameInterface.TimeLabel.text);
+        }
+
+        [Fact]
+        public void J40_ReplayNextLevelAndBackToMenu()
+        {
+            Launch(1);
+            CatchAllAndEnterPortal();
+            ToEndPopup();
+            Tap(Button(GH.EndGamePopup, "Replay"));
+            Run(0.3f);
+            Assert.True(GH.GameStarted);
+            Assert.Equal(0, GH.Scores[0]);
+            CatchAllAndEnterPortal();
+            ToEndPopup();
+            Tap(Button(GH.EndGamePopup, "NextLevelContainer/Next"));
+            Run(0.3f);
+            Assert.Equal(2, LH.CurrentLevelId);
+            Assert.Equal("Galaxy 2", GH.HintPopup.LevelLabel.text);
+            Tap(GH.ResetButton);
+            Tap(Button(GH.PausePanel, "Container/Menu"));
+            Run(0.3f);
+            Assert.Equal("MenuScene", Engine.LoadedScene);
+        }
+
+        [Fact]
+        public void J41_RatePopupAfterAWinOpensTheStore()
+        {
+            PlayTutorial();
+            Assert.True(GH.RatePopup.gameObject.activeSelf);
+            Assert.True(LH.IsRateShown);
+            Tap(Button(GH.RatePopup, "Rate"));
+            Assert.True(LH.IsRated);
+            Assert.Equal(1, PlayerPrefs.GetInt("IsRated"));
+            Assert.Contains("OpenURL: " + LH.RateURL_Android, Engine.Log);
+            Assert.True(GH.GiftsPopup.gameObject.activeSelf);
+        }
+    }
+}

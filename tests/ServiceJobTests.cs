@@ -1,0 +1,371 @@
+// J3-J7, J20, J23, J24: services, promo code, purchases and the legacy shop, run from the start's menu scene.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using FB = Facebook.FB;
+
+namespace Tests
+{
+    public class ServiceJobTests : GameTest
+    {
+        const string BagOfCoins = "com.garvelix.fixiesinspace.bagofcoins";
+
+        static MenuHandler OpenMenu()
+        {
+            GameStart.Register();
+            GameStart.Load("MenuScene");
+            Engine.Step();
+            Assert.Equal("MenuScene", Engine.LoadedScene);
+            return MenuHandler.instance;
+        }
+
+        /// <summary>Runs frames until done (replies from the server stand-in come in on another thread).</summary>
+        static bool StepUntil(Func<bool> done, int frames = 300)
+        {
+            for (int i = 0; i < frames && !done(); i++) { Engine.Step(); Thread.Sleep(5); }
+            return done();
+        }
+
+        /// <summary>Runs frames for a while, for checks that something does NOT happen.</summary>
+        static void StepFor(int frames = 40) => StepUntil(() => false, frames);
+
+        static void Tap(GameObject go) => Assert.True(UICamera.Tap(go));
+
+        [Fact]
+        public void J20PromoCodeKnownShowsSuccessOtherShowsError()
+        {
+            int sent = PromoRequests();
+            MenuHandler menu = OpenMenu();
+            Tap(GameObject.Find("SettingsButton"));
+            SettingsPanelScript settings = menu.SettingsPanel.GetComponent<SettingsPanelScript>();
+            settings.OnPromoPressed();
+            PromoPopupScript promo = settings.PromoPopup;
+            Assert.True(promo.SendPopup.activeSelf);
+
+            promo.InputLabel.text = "SPACE100";
+            promo.OnSendPressed();
+            Assert.True(StepUntil(() => promo.SuccessPopup.activeSelf));
+            Assert.False(promo.SendPopup.activeSelf);
+            Assert.Contains("PROMO: {\"bones\":100}", Engine.Log);
+            promo.OnSuccessOkayPressed();
+
+            promo.InputLabel.text = "NOSUCHCODE";
+            promo.OnSendPressed();
+            Assert.True(StepUntil(() => promo.ErrorPopup.activeSelf));
+            Assert.False(promo.SendPopup.activeSelf);
+            Assert.Equal(sent + 2, PromoRequests());
+        }
+
+        static int PromoRequests()
+        {
+            lock (GameServer.Requests) return GameServer.Requests.Count(r => r.StartsWith("POST api.promo-service.example/common/promo/v01.php?"));
+        }
+
+        [Fact]
+        public void J20TamperedPromoAnswerIsRefused()
+        {
+            MenuHandler menu = OpenMenu();
+            PromoPopupScript promo = menu.SettingsPanel.GetComponent<SettingsPanelScript>().PromoPopup;
+            promo.SendPopup.SetActive(true);
+            // Another grant put in the signed answer: the signature no longer matches and nothing is shown.
+            string forged = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"bones\":100000}"));
+            using (new Tamper(body => System.Text.RegularExpressions.Regex.Replace(body, "\"value\":\"[^\"]*\"", "\"value\":\"" + forged + "\"")))
+            {
+                promo.InputLabel.text = "SPACE100";
+                promo.OnSendPressed();
+                Assert.True(StepUntil(() => Engine.Log.Any(l => l.Contains(forged))));
+                StepFor(10);
+            }
+            Assert.False(promo.SuccessPopup.activeSelf);
+            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("PROMO:"));
+        }
+
+        [Fact]
+        public void J23CoinsAreAddedOnlyForAPaidPurchaseTheServerAccepts()
+        {
+            MenuHandler menu = OpenMenu();
+            CurrencyShopHandler shop = menu.CurrencyShop;
+            Assert.True(shop.UnibillIsInitialised);
+            Assert.Equal("283 RUB", shop.CoinsPrices[1].text);
+            int coins = LogHandler.instance.BankCoins;
+
+            // The store answers unpaid: the purchase starts, nothing is added.
+            Tap(shop.BuyCoinsButtons[1].gameObject);
+            Assert.Equal(BagOfCoins, Unibiller.PurchasesStarted.Last());
+            StepFor();
+            Assert.Equal(coins, LogHandler.instance.BankCoins);
+            Assert.False(LogHandler.instance.AdsOffFlag);
+
+            // A completed purchase: its receipt passes the server's check, 300 coins, ads off, saved.
+            Unibiller.CompletePurchaseForTest(BagOfCoins, "receipt-" + Guid.NewGuid());
+            Assert.True(StepUntil(() => shop.AcceptCoinsPopup.activeSelf));
+            Assert.Equal(coins + 300, LogHandler.instance.BankCoins);
+            Assert.True(LogHandler.instance.AdsOffFlag);
+            Assert.Equal(1, PlayerPrefs.GetInt("AdsOffFlag"));
+            shop.OnAcceptCoinsClose();
+            Assert.False(shop.AcceptCoinsPopup.activeSelf);
+        }
+
+        [Fact]
+        public void J23TamperedPurchaseAnswerIsRefused()
+        {
+            MenuHandler menu = OpenMenu();
+            int coins = LogHandler.instance.BankCoins;
+            Tap(menu.CurrencyShop.BuyCoinsButtons[2].gameObject);
+            // The answer's fields changed without its hash: refused.
+            using (new Tamper(body => body.Replace("\"first\":\"1\"", "\"first\":\"0\"")))
+            {
+                Unibiller.CompletePurchaseForTest("com.garvelix.fixiesinspace.vaultofcoins", "receipt-" + Guid.NewGuid());
+                Assert.True(StepUntil(() => Engine.Log.Contains("Error: Hashes not equal")));
+            }
+            Assert.Equal(coins, LogHandler.instance.BankCoins);
+            Assert.False(LogHandler.instance.AdsOffFlag);
+        }
+
+        /// <summary>The legacy shop's objects, as a scene would hold them (no builder has it).</summary>
+        static ShopHandler BuildShop()
+        {
+            GameObject root = new GameObject("Shop");
+            ShopHandler shop = root.AddComponent<ShopHandler>();
+            GameObject popup = Wiring.Child(root, "BuyPopup");
+            Wiring.Add<UIWidget>(popup, "Container");
+            shop.BuyPopup = popup.AddComponent<MovePanelScript>();
+            ShopCounterScript counter = popup.AddComponent<ShopCounterScript>();
+            counter.AddButton = Wiring.Add<UIButton>(popup, "AddButton");
+            counter.AddButton.gameObject.AddComponent<UISprite>();
+            GameObject view = Wiring.Add<UIScrollView>(root, "ScrollView").gameObject;
+            shop.ItemsSection = Wiring.Add<UIGrid>(view, "BONUSES").gameObject;
+            shop.UpgradesSection = Wiring.Add<UIGrid>(view, "UPGRADES").gameObject;
+            shop.BonesSection = Wiring.Add<UIGrid>(view, "BONES").gameObject;
+            shop.ShopSections = new[] { shop.ItemsSection, shop.UpgradesSection, shop.BonesSection };
+            for (int i = 0; i < 3; i++) Wiring.Fill(Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i));
+            shop.BonesLabels = new[] { Wiring.Add<UILabel>(root, "BonesLabel") };
+            shop.ShopItemPrefab = Engine.Asset(() =>
+            {
+                GameObject go = new GameObject("ShopItem");
+                go.AddComponent<UIStretch>();
+                Wiring.Fill(go.AddComponent<ShopItemScript>());
+                return go;
+            });
+            shop.ShopUpgradePrefab = Engine.Asset(() =>
+            {
+                GameObject go = new GameObject("ShopUpgrade");
+                go.AddComponent<UIStretch>();
+                go.AddComponent<UIButton>();
+                go.AddComponent<UIProgressBar>();
+                ShopUpgradeScript up = go.AddComponent<ShopUpgradeScript>();
+                up.UpgradeBar = Wiring.Add<UISprite>(go, "UpgradeBar");
+                up.UpgradeBar.gameObject.AddComponent<UIStretch>();
+                up.Price = Wiring.Add<UILabel>(Wiring.Child(go, "PriceGroup"), "Price");
+                Wiring.Fill(up);
+                up.Locker.SetActive(false);
+                return go;
+            });
+            Wiring.FillAll(root);
+            return shop;
+        }
+
+        [Fact]
+        public void J24ShopSellsItemsAndUpgradesForBonesAndLocksUpgradesByRank()
+        {
+            OpenMenu();
+            ShopHandler shop = BuildShop();
+            Engine.Step();
+            LogHandler lh = LogHandler.instance;
+            lh.BankBones = 400;
+            lh.CurrentRank = 1;
+            shop.InitShop();
+            Assert.Equal("400", shop.BonesLabels[0].text);
+            ShopCounterScript counter = shop.BuyPopup.GetComponent<ShopCounterScript>();
+
+            // Two shields (112, 100 bones each) through the counter.
+            ShopItemScript shield = shop.ItemsSection.GetComponentsInChildren<ShopItemScript>().Single(i => i.Item.Items[0] == 112);
+            int shields = lh.CurrentBonuses[12];
+            Tap(shield.gameObject);
+            Assert.True(counter.AddButton.isEnabled);
+            counter.OnAddCounter();
+            counter.OnAcceptPurchase();
+            Assert.Equal(200, lh.BankBones);
+            Assert.Equal(shields + 2, lh.CurrentBonuses[12]);
+            Assert.Equal("200", shop.BonesLabels[0].text);
+
+            // An upgrade of rank 1 (200, level 1 -> 2 for 50); one of rank 2 (300) shows its lock.
+            ShopUpgradeScript[] upgrades = shop.UpgradesSection.GetComponentsInChildren<ShopUpgradeScript>();
+            ShopUpgradeScript magnet = upgrades.Single(u => u.Upgrade.Id == 200), locked = upgrades.Single(u => u.Upgrade.Id == 300);
+            Assert.False(magnet.Locker.activeSelf);
+            Assert.True(locked.Locker.activeSelf);
+            Assert.Equal("Rank 2", locked.LockerLabel.text);
+            Tap(magnet.gameObject);
+            counter.OnAcceptPurchase();
+            Assert.Equal(150, lh.BankBones);
+            Assert.Equal(2, lh.CurrentBonusUpgrades[ShopItemType.MAGNETUPDATE_TIME]);
+            Assert.Equal("100", magnet.Price.text);
+            Assert.Equal(2, PlayerPrefs.GetInt("Upgrade200"));
+
+            lh.CurrentRank = 2;
+            shop.UpdateShop();
+            Assert.False(locked.Locker.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void J3J5J7MenuStartReachesAnalyticsPushAndAds()
+        {
+            Prime31.FlurryAnalytics.Logged.Clear();
+            OneSignal.Calls.Clear();
+            AdMobAndroid.Calls.Clear();
+            PlayerPrefs.SetInt("IsPrivacyAgree", 1);
+            MenuHandler menu = OpenMenu();
+
+            Assert.Contains("Init(YOUR_ONESIGNAL_APP_ID,YOUR_GOOGLE_PROJECT_NUMBER)", OneSignal.Calls);
+            Assert.Contains("requestInterstital(" + AdId() + ")", AdMobAndroid.Calls);
+            Assert.Contains(AdMobAndroid.Calls, c => c.StartsWith("createBanner(" + LogHandler.instance.AdBannerId_Android + ","));
+
+            Tap(GameObject.Find("SettingsButton"));
+            var names = Prime31.FlurryAnalytics.Logged.Select(c => c.ToString()).ToList();
+            Assert.Equal(new[] { "startSession YOUR_ANDROID_KEY_HERE", "setLogEnabled true", "logEvent application_launched", "logEvent application_session_time", "logEvent Button click [settings]" }, names);
+            Assert.Equal("0", Prime31.FlurryAnalytics.Logged.Last().Parameters["bones"]);
+
+            // A rewarded ad never fills: the callback says false and nothing is shown.
+            Advertisement().Clear();
+            bool? shown = null;
+            AdsHandler.instance.ShowAd(s => shown = s);
+            Assert.False(shown);
+            Assert.Empty(Advertisement());
+        }
+
+        static List<string> Advertisement() => UnityEngine.Advertisements.Advertisement.ShowCalls;
+        static string AdId() => (string)typeof(LogHandler).GetField("AD_INTERSTITIAL_ID_ANDROID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
+
+        [Fact]
+        public void J4FacebookLogsInstallOnceAndActivateOnPauseAndQuit()
+        {
+            FB.AppEvents.Logged.Clear();
+            OpenMenu();
+            // The persistent controller a scene holds.
+            new GameObject("FacebookController").AddComponent<FacebookController>();
+            Engine.Step();
+            Assert.Equal(new[] { "AppInstall", "fb_mobile_activate_app" }, FB.AppEvents.Logged.Select(c => c.Name));
+            Assert.Equal(false, FB.AppEvents.Logged[1].Parameters["pause"]);
+
+            Engine.Pause(true);
+            Engine.Quit();
+            Assert.Equal(new object[] { true, true }, FB.AppEvents.Logged.Skip(2).Select(c => c.Parameters["pause"]));
+
+            // Next launch: no second AppInstall.
+            Engine.Reset();
+            FB.AppEvents.Logged.Clear();
+            new GameObject("FacebookController").AddComponent<FacebookController>();
+            Engine.Step();
+            Assert.Equal(new[] { "fb_mobile_activate_app" }, FB.AppEvents.Logged.Select(c => c.Name));
+        }
+
+        [Fact]
+        public void J6ServerTimeIsCheckedAndATamperedSignatureFails()
+        {
+            GameStart.Register();
+            int got = 0, failed = 0;
+            ServerTime.ServerTimeHandler ok = t => got = t;
+            ServerTime.ServerTimeFailHandler fail = () => failed++;
+            Func<int> clock = GameServer.UnixTime;
+            ServerTime.onGetTimeFromServer += ok;
+            ServerTime.onFailGetTimeFromServer += fail;
+            try
+            {
+                GameServer.UnixTime = () => 1700000000;
+                new GameObject("ServerTime").AddComponent<ServerTime>();
+                Assert.True(StepUntil(() => got != 0));
+                Assert.Equal(1700000000, got);
+                Assert.Equal(0, failed);
+
+                // One byte of the signature changed on the way.
+                got = 0;
+                using (new Tamper(null, bytes => { bytes[^1] ^= 1; return bytes; }))
+                {
+                    Engine.Pause(false);
+                    Assert.True(StepUntil(() => failed == 1));
+                }
+                Assert.Equal(0, got);
+            }
+            finally
+            {
+                GameServer.UnixTime = clock;
+                ServerTime.onGetTimeFromServer -= ok;
+                ServerTime.onFailGetTimeFromServer -= fail;
+            }
+        }
+
+        /// <summary>
+        /// A test's man in the middle: points the engine's server address at a local relay that passes
+        /// each request to the server stand-in and edits the answer's body on the way back.
+        /// </summary>
+        sealed class Tamper : IDisposable
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly string server = Engine.ServerAddress;
+
+            public Tamper(Func<string, string> editText, Func<byte[], byte[]> editBytes = null)
+            {
+                editBytes ??= b => Encoding.UTF8.GetBytes(editText(Encoding.UTF8.GetString(b)));
+                listener.Start();
+                Engine.ServerAddress = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+                new Thread(() =>
+                {
+                    try { while (true) Relay(listener.AcceptTcpClient(), editBytes); }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            void Relay(TcpClient client, Func<byte[], byte[]> edit)
+            {
+                using (client)
+                using (var upstream = new TcpClient())
+                {
+                    var s = client.GetStream();
+                    var request = ReadRequest(s);
+                    var uri = new Uri(server);
+                    upstream.Connect(uri.Host, uri.Port);
+                    var u = upstream.GetStream();
+                    u.Write(request);
+                    var answer = new MemoryStream();
+                    u.CopyTo(answer);
+                    var all = answer.ToArray();
+                    int split = IndexOf(all, "\r\n\r\n") + 4;
+                    var body = edit(all[split..]);
+                    var head = System.Text.RegularExpressions.Regex.Replace(Encoding.ASCII.GetString(all, 0, split), @"Content-Length: \d+", "Content-Length: " + body.Length);
+                    s.Write(Encoding.ASCII.GetBytes(head));
+                    s.Write(body);
+                }
+            }
+
+            static byte[] ReadRequest(NetworkStream s)
+            {
+                var buf = new List<byte>();
+                while (IndexOf(buf.ToArray(), "\r\n\r\n") < 0) buf.Add((byte)s.ReadByte());
+                var m = System.Text.RegularExpressions.Regex.Match(Encoding.ASCII.GetString(buf.ToArray()), @"Content-Length: (\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                for (int n = m.Success ? int.Parse(m.Groups[1].Value) : 0; n > 0; n--) buf.Add((byte)s.ReadByte());
+                return buf.ToArray();
+            }
+
+            static int IndexOf(byte[] b, string what)
+            {
+                var w = Encoding.ASCII.GetBytes(what);
+                for (int i = 0; i + w.Length <= b.Length; i++) if (b.AsSpan(i, w.Length).SequenceEqual(w)) return i;
+                return -1;
+            }
+
+            public void Dispose()
+            {
+                Engine.ServerAddress = server;
+                listener.Stop();
+            }
+        }
+    }
+}
