@@ -86,7 +86,7 @@ public static class GamePrefabs
 			go.AddComponent<Animator>();
 			Rigidbody rb = Body(go, RigidbodyConstraints.None);
 			rb.mass = 1f;
-			rb.drag = 1f;
+			rb.drag = 0f;
 			BelkaController b = go.AddComponent<BelkaController>();
 			b.Rig = Child(go, "Rig").transform;
 			GameObject body = Child(b.Rig.gameObject, "Body");

@@ -2137,10 +2137,12 @@ public class GameHandler : MonoBehaviour {
 
   public void DeleteBomb (GameObject a) {
     SpawnerHandler.DeleteBomb(a);
+    _levelObjects.Remove(a.GetComponent<SpaceObjectScript>());
   }
 
   public void DeleteRocket (GameObject a) {
     SpawnerHandler.DeleteRocket(a);
+    _levelObjects.Remove(a.GetComponent<SpaceObjectScript>());
   }
 
   public void OnBonusPressed (GameObject go, ShopItemType item, int count) {

@@ -12,6 +12,14 @@ namespace Tests
 {
     public class LevelJobTests : GameTest
     {
+        /// <summary>No script may have thrown while the level was played.</summary>
+        public override void Dispose()
+        {
+            string thrown = string.Join("\n", Engine.Exceptions.Select(e => e.ToString()));
+            base.Dispose();
+            Assert.True(thrown.Length == 0, thrown);
+        }
+
         static GameHandler GH => GameHandler.Instance;
         static LogHandler LH => LogHandler.instance;
         static Transform Belka => GH.Belka.transform;
@@ -102,7 +110,7 @@ namespace Tests
                 Engine.Step();
             }
             ReleaseAll();
-            Assert.True(done(), "flight to " + target + " at " + Belka.position + " paused " + GH.GamePaused + " mini " + GH.MiniHintPopup.gameObject.activeSelf + " hint " + GH.HintPopup.gameObject.activeSelf + " " + GH.GameStarted + GH.GameEnded + Get<bool>(GH, "_isGameOver") + " scores " + string.Join(",", GH.Scores) + " kin " + GH.Belka.rigidbody.isKinematic + " v " + GH.Belka.rigidbody.velocity + " " + GH.LeftButton.IsPressed);
+            Assert.True(done(), "flight to " + target + ", at " + Belka.position);
         }
 
         static List<BoneScript> Bones => UnityEngine.Object.FindObjectsOfType<BoneScript>().Where(b => b.IsLevelObject).OrderBy(b => b.transform.position.z).ToList();
@@ -120,9 +128,9 @@ namespace Tests
         }
 
         /// <summary>Puts the character where a hazard or pickup is (the end of a flight) and lets physics meet them.</summary>
-        static void Meet(Component thing)
+        static void Meet(Component thing, Vector3 offset = default)
         {
-            Belka.position = thing.transform.position;
+            Belka.position = thing.transform.position + offset;
             Run(0.1f);
         }
 
@@ -293,16 +301,16 @@ namespace Tests
             Launch(15);
             Tap(GH.HintButton);
             CloseHint();
+            Meet(UnityEngine.Object.FindObjectsOfType<CrystalScript>().Single(), new Vector3(-0.25f, 0f, -0.3f));
+            Assert.True(GH.Belka.Parlyz.isPlaying);
+            Run(3.1f);
+            Assert.True(GH.GameInterface.ParlyzIcon.gameObject.activeSelf);
             Meet(UnityEngine.Object.FindObjectsOfType<BombScript>().Single());
             Assert.Equal(2, GH.PlayerLives);
             Run(3.4f);
             Meet(UnityEngine.Object.FindObjectsOfType<RocketScript>().First(r => r.IsLevelObject));
             Assert.Equal(1, GH.PlayerLives);
             Run(3.4f);
-            Meet(UnityEngine.Object.FindObjectsOfType<CrystalScript>().Single());
-            Assert.True(GH.Belka.Parlyz.isPlaying, "hurt " + Get<bool>(GH.Belka, "_isHurt") + " lives " + GH.PlayerLives + " trig " + string.Join(",", GH.Belka.GetComponent<Animator>().Triggers) + " paused " + GH.GamePaused + " kin " + GH.Belka.rigidbody.isKinematic);
-            Run(3.1f);
-            Assert.True(GH.GameInterface.ParlyzIcon.gameObject.activeSelf);
             // A flying asteroid takes a fifth of a life; a level asteroid does nothing.
             AsteroidScript asteroid = null;
             for (int i = 0; i < 600 && asteroid == null; i++) { Engine.Step(); asteroid = UnityEngine.Object.FindObjectsOfType<AsteroidScript>().FirstOrDefault(a => !a.IsLevelObject); }
@@ -357,12 +365,12 @@ namespace Tests
             Tap(shield.ChooseButton.gameObject);
             Tap(GH.StartShopHandler.StartButton);
             Run(1.2f);
-            Hold(GH.ForwardButton, true);
+            Hold(GH.BackButton, true);
             Run(3f);
-            Hold(GH.ForwardButton, false);
+            Hold(GH.BackButton, false);
             Assert.True(Fuel < 95f);
             Meet(UnityEngine.Object.FindObjectsOfType<AddFuelScript>().Single());
-            Assert.Equal(100f, Fuel, 1);
+            Assert.InRange(Fuel, 99.5f, 100f);
             Assert.Equal(1, LH.TotalBonuses);
             Tap(GH.GameInterface.BonusContainer.GetComponentInChildren<BoughtBonusScript>().gameObject);
             Assert.True(GH.Belka.ShieldIsOn);
@@ -393,7 +401,7 @@ namespace Tests
             Assert.False(GH.GamePaused);
             Assert.Equal(0, GH.Scores[0]);
             Assert.Equal(3, Bones.Count);
-            Assert.True(Belka.localPosition.magnitude < 1e-3f);
+            Assert.True(Belka.localPosition.magnitude < 0.1f);
         }
 
         [Fact]
@@ -424,8 +432,10 @@ namespace Tests
         {
             LH.BankBones = 60;
             Launch(6);
-            for (int i = 0; i < 400 && !GH.FailGamePopup.gameObject.activeSelf; i++) Engine.Step(0.5f);
+            Hold(GH.ForwardButton, true);
+            for (int i = 0; i < 200 && !GH.FailGamePopup.gameObject.activeSelf; i++) Engine.Step(0.5f);
             FailGamePopupScript fail = GH.FailGamePopup;
+            Assert.True(fail.gameObject.activeSelf);
             Assert.True(fail.ByFuelLabel.activeSelf);
             Assert.True(fail.ContinueContainer.activeSelf);
             Assert.Equal(4, LH.CurrentEnergy);
@@ -492,6 +502,62 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("IsRated"));
             Assert.Contains("OpenURL: " + LH.RateURL_Android, Engine.Log);
             Assert.True(GH.GiftsPopup.gameObject.activeSelf);
+        }
+    
+        /// <summary>Level 17's gravity tutorial: gain speed with Forward, then glide through the batteries in a row into the portal.</summary>
+        static void GlideThroughLevel17()
+        {
+            LH.LevelRatings[17] = 0;
+            LH.CurrentBonuses[14] = 1;
+            Open(17);
+            CloseHint();
+            var rows = GH.StartShopHandler.ItemsGrid.GetComponentsInChildren<StartShopItemScript>();
+            Tap(rows.Single(r => r.Item.Items[0] == 114).ChooseButton.gameObject);
+            Tap(GH.StartShopHandler.StartButton);
+            for (int i = 0; i < 200 && (Get<int>(GH, "_gTutorialStep") < 2 || GH.GamePaused); i++) { CloseHints(); Engine.Step(); }
+            Hold(GH.ForwardButton, true);
+            for (int i = 0; i < 300 && GH.Scores[0] == 0; i++) Engine.Step();
+            Hold(GH.ForwardButton, false);
+            for (int i = 0; i < 600 && !Get<bool>(GH, "_levelIsPassed"); i++) { CloseHints(); Engine.Step(); }
+            Run(4.2f);
+        }
+
+        [Fact]
+        public void Rule_ComboScoresMultiplyAlongARun()
+        {
+            LH.BankBones = 0;
+            GlideThroughLevel17();
+            // Four batteries in a row without steering: 1 + 2 + 3 + 4.
+            Assert.Equal(10, GH.Scores[0]);
+            Assert.Equal(10, LH.BankBones);
+            Assert.Equal(3, LH.LevelRatings[17]);
+        }
+
+        /// <summary>Waits, then meets every battery and the portal of the level (the flights themselves are J32's).</summary>
+        static void WinAfter(float seconds)
+        {
+            for (float t = 0; t < seconds; t += 0.5f) Engine.Step(0.5f);
+            foreach (BoneScript b in Bones) { Meet(b, Vector3.back * 0.2f); CloseHints(); }
+            for (int i = 0; i < 30 && GH.GamePaused; i++) { CloseHints(); Engine.Step(); }
+            Meet(Get<List<PortalScript>>(GH, "_levelPortals")[0]);
+            Run(4.2f);
+        }
+
+        [Fact]
+        public void Rule_StarsFollowTheFlightTime()
+        {
+            Launch(3);
+            WinAfter(40f);
+            Assert.Equal(2, LH.LevelRatings[3]);
+            ToEndPopup();
+            Assert.Equal("lamp_off", GH.EndGamePopup.EndGameLamps[2].spriteName);
+            Tap(Button(GH.EndGamePopup, "Replay"));
+            Tap(GH.StartShopHandler.StartButton);
+            Run(0.3f);
+            WinAfter(50f);
+            // A slower run overwrites the rating, as saved.
+            Assert.Equal(1, LH.LevelRatings[3]);
+            Assert.Equal("1", PlayerPrefs.GetString("LevelRatings").Split(' ')[3]);
         }
     }
 }

@@ -147,6 +147,8 @@ namespace Tests
             shop.ShopSections = new[] { shop.ItemsSection, shop.UpgradesSection, shop.BonesSection };
             for (int i = 0; i < 3; i++) Wiring.Fill(Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i));
             shop.BonesLabels = new[] { Wiring.Add<UILabel>(root, "BonesLabel") };
+            shop.AchievementNotificator = Wiring.Add<AchievementNotificationScript>(root, "AchievementNotification");
+            shop.AchievementNotificator.gameObject.AddComponent<TweenPosition>().enabled = false;
             shop.ShopItemPrefab = Engine.Asset(() =>
             {
                 GameObject go = new GameObject("ShopItem");
