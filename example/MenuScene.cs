@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -83,10 +84,11 @@ public static class MenuScene
 		m.PromoPopup = settings.PromoPopup = Wiring.Add<PromoPopupScript>(settingsBox, "PromoPopup");
 		Wiring.Add<SaveFilesHandler>(settingsBox, "DeleteSavesButton");
 		Button(settingsBox, "CloseButton", m, "OnSettingsClose");
-		Wiring.Add<OpenLinkScript>(Box(m.AboutPanel), "SiteLink").URL = "http://garvelix.example/";
+		Wiring.Add<OpenLinkScript>(Box(m.AboutPanel), "SiteLink").URL = "http://example.com/";
 
 		// Currency shop: three rows for bones, three for coins.
 		CurrencyShopHandler shop = m.CurrencyShop = Wiring.Add<CurrencyShopHandler>(Box(m.CurrencyShopPanel), "CurrencyShop");
+		Catalogue(shop);
 		shop.CoinsContainer = Wiring.Child(shop.gameObject, "CoinsContainer");
 		shop.BonesContainer = Wiring.Child(shop.gameObject, "BonesContainer");
 		shop.CoinCounts = Labels(shop.CoinsContainer, "CoinCount");
@@ -131,9 +133,11 @@ public static class MenuScene
 		for (int i = 0; i < 4; i++) repair.Models[i] = Wiring.Child(repair.gameObject, "Model" + i);
 		repair.BatteryIcon = Wiring.Add<UISprite>(Wiring.Child(repair.gameObject, "Battery"), "BatteryIcon");
 
-		// Outside the menu: the privacy gate and the persistent audio.
+		// Outside the menu: the privacy gate, the server time, the persistent audio and Facebook.
 		Wiring.Add<LockPrivacy>(root, "LockPrivacy");
+		Wiring.Add<ServerTime>(root, "ServerTime");
 		if (!AudioManager.instance) Audio();
+		if (!UnityEngine.Object.FindObjectOfType<FacebookController>()) new GameObject("FacebookController").AddComponent<FacebookController>();
 
 		Wiring.FillAll(root);
 		foreach (UITweener t in root.GetComponentsInChildren<UITweener>(true)) t.enabled = false;
@@ -246,5 +250,13 @@ public static class MenuScene
 	static void Hide(params GameObject[] objects)
 	{
 		foreach (GameObject go in objects) go.SetActive(false);
+	}
+
+	/// <summary>The store's catalogue (the billing plug-in's own settings): the coin packs the shop sells.</summary>
+	static void Catalogue(CurrencyShopHandler shop)
+	{
+		string[] ids = (string[])typeof(CurrencyShopHandler).GetField("_shopCoinsIds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop);
+		decimal[] prices = { 59m, 283m, 590m };
+		for (int i = 0; i < ids.Length; i++) Unibiller.AddProduct(ids[i], "Coins " + (i + 1), prices[i]);
 	}
 }

@@ -22,12 +22,16 @@ public static class GameStart
 		Prefabs.Register();
 	}
 
-	/// <summary>Loads a scene as the engine would; a game scene loaded directly plays level 0.</summary>
+	/// <summary>
+	/// Loads a scene as the engine would; a game scene loaded directly plays level 0 in its mode,
+	/// as the menu would have set them.
+	/// </summary>
 	public static void Load(string scene)
 	{
 		if (scene != "MenuScene" && scene != EditorScene && LogHandler.instance.CurrentLevelId < 0)
 		{
 			LogHandler.instance.CurrentLevelId = 0;
+			LogHandler.instance.IsARGameMode = scene == "ARGameScene";
 		}
 		Application.LoadLevel(scene);
 	}

@@ -2938,11 +2938,11 @@ public class GameHandler : MonoBehaviour {
   public void ActivateBalloons () {
     _deactivateBonusActions.Add(DeactivateBalloons);
     _bonusActionTimers.Add(BonusDuration);
-    SpawnerHandler.OnBalloonsActivated();
+    OnBalloonsActivated();
   }
 
   public void DeactivateBalloons () {
-    SpawnerHandler.OnBalloonsDeactivated();
+    OnBalloonsDeactivated();
   }
 
   public void ActivateBelkaSpeedChanger (float speedMult) { // Изменение скорости персонажа

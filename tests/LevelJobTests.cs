@@ -380,6 +380,49 @@ namespace Tests
         }
 
         [Fact]
+        public void J35_MagnetBalloonsAndBoosterWorkUntilTheirTimersRunOut()
+        {
+            LH.CurrentBonuses[0] = LH.CurrentBonuses[1] = LH.CurrentBonuses[7] = 1;
+            Open(14);
+            CloseHint();
+            // Balloons are new on level 14, so the shop keeps the picks: balloons with the magnet first.
+            void Pick(params ShopItemType[] items)
+            {
+                var rows = GH.StartShopHandler.ItemsGrid.GetComponentsInChildren<StartShopItemScript>();
+                foreach (ShopItemType i in items) Tap(rows.Single(r => r.Item.Items[0] == (int)i).ChooseButton.gameObject);
+                Tap(GH.StartShopHandler.StartButton);
+                Run(1.2f);
+            }
+            void Use(ShopItemType item) => Tap(GH.GameInterface.BonusContainer.GetComponentsInChildren<BoughtBonusScript>().Single(b => b.Item == item).gameObject);
+            Pick(ShopItemType.BALLOONS, ShopItemType.MAGNET);
+            BombScript bomb = UnityEngine.Object.FindObjectsOfType<BombScript>().Single();
+            Use(ShopItemType.BALLOONS);
+            Use(ShopItemType.MAGNET);
+            Assert.True(bomb.IsBalloon);
+            Assert.Equal(0, LH.CurrentBonuses[0]);
+            // The magnet pulls the nearest battery toward the character; when it runs out, the batteries stay put.
+            Vector3 at = GH.Belka.MainCollider.transform.position;
+            BoneScript near = Bones.OrderBy(b => Vector3.Distance(b.transform.position, at)).First();
+            float d = Vector3.Distance(near.transform.position, at);
+            Engine.Step(0.005f);
+            Assert.Equal(d - 0.6f, Vector3.Distance(near.transform.position, at), 2);
+            Run(10f);
+            Assert.False(bomb.IsBalloon);
+            var still = Bones.Select(b => b.transform.position).ToList();
+            Run(0.5f);
+            Assert.Equal(still, Bones.Select(b => b.transform.position));
+            // Restarted, the booster doubles the character's speed for the bonus time.
+            Tap(GH.ResetButton);
+            Tap(Button(GH.PausePanel, "Container/Restart"));
+            Pick(ShopItemType.BALLOONS, ShopItemType.SPEEDBOOSTER);
+            Use(ShopItemType.SPEEDBOOSTER);
+            Assert.Equal(2 * GH.Belka.Speed, GH.Belka.CurrentSpeed);
+            Assert.Equal(0, LH.CurrentBonuses[7]);
+            Run(10.1f);
+            Assert.Equal(GH.Belka.Speed, GH.Belka.CurrentSpeed);
+        }
+
+        [Fact]
         public void J36_PauseResumeAndRestart()
         {
             Launch(1);
@@ -451,6 +494,22 @@ namespace Tests
         }
 
         [Fact]
+        public void J38_LosingTheLastLifeSpendsEnergy()
+        {
+            Launch(22);
+            // Two bombs and a rocket of the level, each after the hurt window of the last, take the three lives.
+            var hazards = UnityEngine.Object.FindObjectsOfType<SpaceObjectScript>().Where(h => h.IsLevelObject && (h is BombScript || h is RocketScript)).ToList();
+            Assert.Equal(3, hazards.Count);
+            foreach (SpaceObjectScript h in hazards) { Meet(h); Run(3.4f); }
+            FailGamePopupScript fail = GH.FailGamePopup;
+            Assert.Equal(0, GH.PlayerLives);
+            Assert.True(fail.gameObject.activeSelf);
+            Assert.True(fail.ByLivesLabel.activeSelf);
+            Assert.True(fail.ContinueContainer.activeSelf);
+            Assert.Equal(4, LH.CurrentEnergy);
+        }
+
+        [Fact]
         public void J38_OutOfTimeWithNoEnergyLeftRestoresEnergyForCoins()
         {
             LH.CurrentEnergy = 1;
@@ -492,16 +551,26 @@ namespace Tests
         }
 
         [Fact]
-        public void J41_RatePopupAfterAWinOpensTheStore()
+        public void J41_RatePopupAfterAWinLaterComplaintOrStore()
         {
-            PlayTutorial();
-            Assert.True(GH.RatePopup.gameObject.activeSelf);
-            Assert.True(LH.IsRateShown);
-            Tap(Button(GH.RatePopup, "Rate"));
-            Assert.True(LH.IsRated);
+            // Later and Complaint leave the game unrated, so a new session offers the popup again after a win.
+            foreach (string button in new[] { "Later", "Complaint", "Rate" })
+            {
+                Engine.Reset();
+                PlayTutorial();
+                Assert.True(GH.RatePopup.gameObject.activeSelf);
+                Assert.True(LH.IsRateShown);
+                Tap(Button(GH.RatePopup, button));
+                // Closed, it hands on to the gifts of the first pass, or straight to the end popup on a replay.
+                Assert.False(GH.RatePopup.gameObject.activeSelf);
+                Assert.True(button == "Later" ? GH.GiftsPopup.gameObject.activeSelf : GH.EndGamePopup.gameObject.activeSelf);
+                Assert.Equal(button == "Rate", LH.IsRated);
+                string url = Engine.Log.SingleOrDefault(l => l.StartsWith("OpenURL: "));
+                Assert.Equal(button == "Later", url == null);
+                if (button == "Complaint") Assert.StartsWith("OpenURL: mailto:", url);
+                if (button == "Rate") Assert.Equal("OpenURL: " + LH.RateURL_Android, url);
+            }
             Assert.Equal(1, PlayerPrefs.GetInt("IsRated"));
-            Assert.Contains("OpenURL: " + LH.RateURL_Android, Engine.Log);
-            Assert.True(GH.GiftsPopup.gameObject.activeSelf);
         }
     
         /// <summary>Level 17's gravity tutorial: gain speed with Forward, then glide through the batteries in a row into the portal.</summary>

@@ -75,7 +75,7 @@ namespace Tests
             WaitFor(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 1);
 
             privacy.ClickRead();
-            Assert.Contains("OpenURL: http://garvelix.example/doc/?lang=eng", Engine.Log);
+            Assert.Contains(Engine.Log, l => l.StartsWith("OpenURL: ") && l.EndsWith("/doc/?lang=eng"));
             privacy.ClickYes();
             Assert.False(privacy.Block.activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("IsPrivacyAgree"));
@@ -584,7 +584,7 @@ namespace Tests
         {
             OpenMenu();
             Tap(Find("SiteLink"));
-            Assert.Contains("OpenURL: http://garvelix.example/", Engine.Log);
+            Assert.Contains("OpenURL: http://example.com/", Engine.Log);
         }
 
         // ---- rules the jobs rest on ----

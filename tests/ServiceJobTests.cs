@@ -15,7 +15,8 @@ namespace Tests
 {
     public class ServiceJobTests : GameTest
     {
-        const string BagOfCoins = "com.garvelix.fixiesinspace.bagofcoins";
+        static string BagOfCoins => Unibiller.AllPurchasableItems[1].Id;
+        static string VaultOfCoins => Unibiller.AllPurchasableItems[2].Id;
 
         static MenuHandler OpenMenu()
         {
@@ -122,7 +123,7 @@ namespace Tests
             // The answer's fields changed without its hash: refused.
             using (new Tamper(body => body.Replace("\"first\":\"1\"", "\"first\":\"0\"")))
             {
-                Unibiller.CompletePurchaseForTest("com.garvelix.fixiesinspace.vaultofcoins", "receipt-" + Guid.NewGuid());
+                Unibiller.CompletePurchaseForTest(VaultOfCoins, "receipt-" + Guid.NewGuid());
                 Assert.True(StepUntil(() => Engine.Log.Contains("Error: Hashes not equal")));
             }
             Assert.Equal(coins, LogHandler.instance.BankCoins);
@@ -243,6 +244,39 @@ namespace Tests
             Assert.Empty(Advertisement());
         }
 
+        [Fact]
+        public void J7ARewardedAdThatNeverFillsStillContinuesTheGame()
+        {
+            FB.AppEvents.Logged.Clear();
+            Advertisement().Clear();
+            GameStart.Register();
+            for (int i = 0; i < 6; i++) LogHandler.instance.LevelRatings[i] = 3;
+            LogHandler.instance.LevelRatings[6] = 1;
+            LogHandler.instance.CurrentLevelId = 6;
+            GameStart.Load("NoARGameSceneBone");
+            Engine.Step();
+            GameHandler gh = GameHandler.Instance;
+            Tap(gh.HintPopup.OkButtonTween.gameObject);
+            Tap(gh.StartShopHandler.StartButton);
+            StepFor(36);
+            Assert.True(gh.GameStarted);
+
+            // Flying forward burns the fuel out: the fail popup offers the ad continue (first failure).
+            UICamera.Press(gh.ForwardButton.gameObject, Vector2.zero, 1);
+            for (int i = 0; i < 200 && !gh.FailGamePopup.gameObject.activeSelf; i++) Engine.Step(0.5f);
+            UICamera.Release(1);
+            Assert.True(gh.FailGamePopup.AdContinueContainer.activeSelf);
+            Tap(gh.FailGamePopup.AdContinueContainer.transform.Find("AdContinue").gameObject);
+
+            // No ad is shown, the callback says false, and the code continues the game all the same.
+            Assert.Empty(Advertisement());
+            Assert.False(gh.FailGamePopup.gameObject.activeSelf);
+            Assert.Contains(FB.AppEvents.Logged, c => c.Name == "ShowAds" && (string)c.Parameters["type"] == "UnityAds");
+            for (int i = 0; i < 300 && gh.GameEnded; i++) Engine.Step();
+            Assert.False(gh.GameEnded);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         static List<string> Advertisement() => UnityEngine.Advertisements.Advertisement.ShowCalls;
         static string AdId() => (string)typeof(LogHandler).GetField("AD_INTERSTITIAL_ID_ANDROID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).GetValue(null);
 
@@ -251,8 +285,6 @@ namespace Tests
         {
             FB.AppEvents.Logged.Clear();
             OpenMenu();
-            // The persistent controller a scene holds.
-            new GameObject("FacebookController").AddComponent<FacebookController>();
             Engine.Step();
             Assert.Equal(new[] { "AppInstall", "fb_mobile_activate_app" }, FB.AppEvents.Logged.Select(c => c.Name));
             Assert.Equal(false, FB.AppEvents.Logged[1].Parameters["pause"]);
@@ -264,7 +296,7 @@ namespace Tests
             // Next launch: no second AppInstall.
             Engine.Reset();
             FB.AppEvents.Logged.Clear();
-            new GameObject("FacebookController").AddComponent<FacebookController>();
+            OpenMenu();
             Engine.Step();
             Assert.Equal(new[] { "fb_mobile_activate_app" }, FB.AppEvents.Logged.Select(c => c.Name));
         }

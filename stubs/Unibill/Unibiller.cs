@@ -1,5 +1,5 @@
 // Stand-in for Unibill (the in-app billing plug-in). There is no store: Initialise reports ready at
-// once with the catalogue below; a purchase the game starts never completes on its own but answers
+// once with the catalogue the host registered; a purchase the game starts never completes on its own but answers
 // unpaid (onPurchaseFailed); only a test's own call, Unibiller.CompletePurchaseForTest, completes
 // one and raises onPurchaseComplete with the item and its receipt.
 using System;
@@ -25,16 +25,8 @@ public partial class PurchasableItem
 
 public static partial class Unibiller
 {
-    /// <summary>The catalogue: the product ids the game's shops use, with prices in the store's format.</summary>
-    static readonly List<PurchasableItem> items = new List<PurchasableItem>
-    {
-        new PurchasableItem("com.garvelix.fixiesinspace.handfulofcoins", "Handful of coins", "59.00 RUB", 59m),
-        new PurchasableItem("com.garvelix.fixiesinspace.bagofcoins", "Bag of coins", "283.00 RUB", 283m),
-        new PurchasableItem("com.garvelix.fixiesinspace.vaultofcoins", "Vault of coins", "590.00 RUB", 590m),
-        new PurchasableItem("com.elnovia.belkastrelka.handfulofbones", "Handful of bones", "59.00 RUB", 59m),
-        new PurchasableItem("com.elnovia.belkastrelka.bagofbones", "Bag of bones", "119.00 RUB", 119m),
-        new PurchasableItem("com.elnovia.belkastrelka.vaultofbones", "Vault of bones", "229.00 RUB", 229m),
-    };
+    /// <summary>The catalogue: the store's products with prices in the store's format, as the host registers them (Initialise or AddProduct).</summary>
+    static readonly List<PurchasableItem> items = new List<PurchasableItem>();
 
     public static event Action<UnibillState> onBillerReady;
     public static event Action<PurchasableItem> onPurchaseComplete;
@@ -53,6 +45,12 @@ public static partial class Unibiller
             foreach (var p in runtimeProducts) if (GetPurchasableItemById(p.Id) == null) items.Add(p);
         Initialised = true;
         onBillerReady?.Invoke(UnibillState.SUCCESS);
+    }
+
+    /// <summary>Host hook (stand-in member): registers a product the store sells.</summary>
+    public static void AddProduct(string id, string title, decimal price)
+    {
+        if (GetPurchasableItemById(id) == null) items.Add(new PurchasableItem(id, title, price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " RUB", price));
     }
 
     public static PurchasableItem GetPurchasableItemById(string id) => items.FirstOrDefault(i => i.Id == id);
