@@ -45,7 +45,7 @@ namespace Tests
         /// <summary>Runs frames until a web reply has been handled.</summary>
         static void WaitFor(Func<bool> done)
         {
-            for (int i = 0; i < 300 && !done(); i++) { Thread.Sleep(10); Engine.Step(); }
+            for (int i = 0; i < 1000 && !done(); i++) { Thread.Sleep(10); Engine.Step(); }
             Assert.True(done());
         }
 

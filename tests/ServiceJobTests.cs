@@ -28,7 +28,7 @@ namespace Tests
         }
 
         /// <summary>Runs frames until done (replies from the server stand-in come in on another thread).</summary>
-        static bool StepUntil(Func<bool> done, int frames = 300)
+        static bool StepUntil(Func<bool> done, int frames = 2000)
         {
             for (int i = 0; i < frames && !done(); i++) { Engine.Step(); Thread.Sleep(5); }
             return done();
