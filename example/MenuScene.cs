@@ -133,9 +133,8 @@ public static class MenuScene
 		for (int i = 0; i < 4; i++) repair.Models[i] = Wiring.Child(repair.gameObject, "Model" + i);
 		repair.BatteryIcon = Wiring.Add<UISprite>(Wiring.Child(repair.gameObject, "Battery"), "BatteryIcon");
 
-		// Outside the menu: the privacy gate, the server time, the persistent audio and Facebook.
+		// Outside the menu: the privacy gate, the persistent audio and Facebook.
 		Wiring.Add<LockPrivacy>(root, "LockPrivacy");
-		Wiring.Add<ServerTime>(root, "ServerTime");
 		if (!AudioManager.instance) Audio();
 		if (!UnityEngine.Object.FindObjectOfType<FacebookController>()) new GameObject("FacebookController").AddComponent<FacebookController>();
 
