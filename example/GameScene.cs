@@ -157,7 +157,7 @@ public static class GameScene
 		h.BonusTimeBarContainer.SetActive(false);
 	}
 
-	/// <summary>The persistent AudioManager with a clip for every SFXClips and MusicClips value.</summary>
+	/// <summary>The persistent AudioManager (made by whichever scene loads first) with a clip for every SFXClips and MusicClips value.</summary>
 	public static AudioManager AddAudioManager()
 	{
 		AudioManager am = new GameObject("AudioManager").AddComponent<AudioManager>();

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -135,7 +134,7 @@ public static class MenuScene
 
 		// Outside the menu: the privacy gate, the persistent audio and Facebook.
 		Wiring.Add<LockPrivacy>(root, "LockPrivacy");
-		if (!AudioManager.instance) Audio();
+		if (!AudioManager.instance) GameScene.AddAudioManager();
 		if (!UnityEngine.Object.FindObjectOfType<FacebookController>()) new GameObject("FacebookController").AddComponent<FacebookController>();
 
 		Wiring.FillAll(root);
@@ -225,25 +224,6 @@ public static class MenuScene
 		repair.gameObject.AddComponent<BoxCollider>();
 		repair.transform.localPosition = new Vector3(200 * (to - from + 1), 0, 0);
 		return seg;
-	}
-
-	/// <summary>The AudioManager the menu holds, kept across scenes: one clip per SFXClips and MusicClips value.</summary>
-	static void Audio()
-	{
-		AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
-		audio._fadeInSpeed = 0.35f;
-		audio._fadeOutSpeed = 0.7f;
-		audio.SFX = Clips<SFXClips>();
-		audio.Music = Clips<MusicClips>();
-		Array.Resize(ref audio.Music, (int)MusicClips.NONE);
-	}
-
-	static AudioClip[] Clips<E>() where E : struct, Enum
-	{
-		string[] names = Enum.GetNames(typeof(E));
-		AudioClip[] clips = new AudioClip[names.Length];
-		for (int i = 0; i < names.Length; i++) clips[i] = AudioClip.Create(names[i], 2f);
-		return clips;
 	}
 
 	static void Hide(params GameObject[] objects)
