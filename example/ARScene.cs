@@ -32,15 +32,15 @@ public static class ARScene
 		h.TargetButton.SetActive(false);
 		menu.TargetBackButton = BackButton(ui, "TargetBackButton");
 		menu.UserTargetBackButton = BackButton(menu.gameObject, "UserTargetBackButton");
-		Button(menu.gameObject, "PredefinedButton", menu, "OnPrefinedTargetPressed");
-		Button(menu.gameObject, "UserDefinedButton", menu, "OnUserDefinedTargetPressed");
-		Button(menu.gameObject, "ExistingButton", menu, "OnExistingUserDefined");
+		GameScene.Button(menu.gameObject, "PredefinedButton", menu, "OnPrefinedTargetPressed");
+		GameScene.Button(menu.gameObject, "UserDefinedButton", menu, "OnUserDefinedTargetPressed");
+		GameScene.Button(menu.gameObject, "ExistingButton", menu, "OnExistingUserDefined");
 
 		// Shown while the camera looks for the target; its Back returns to the target menu.
 		LostTargetContainerScript lost = Wiring.Add<LostTargetContainerScript>(ui, "LostTargetContainer");
 		lost.TrackingMenuContainer = menu.gameObject;
 		lost.gameObject.AddComponent<UILabel>().text = "Point the camera at the target";
-		Button(lost.gameObject, "Back", lost, "OnBackButtonPressed");
+		GameScene.Button(lost.gameObject, "Back", lost, "OnBackButtonPressed");
 		lost.gameObject.SetActive(false);
 
 		menu.PredefinedImageTarget = Target("ImageTarget", menu, backdrop, h.BgPlane, lost.gameObject).gameObject;
@@ -74,14 +74,5 @@ public static class ARScene
 		b.gameObject.AddComponent<UISprite>();
 		b.gameObject.AddComponent<BoxCollider>();
 		return b;
-	}
-
-	static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
-	{
-		GameObject go = Wiring.Child(parent, name);
-		go.AddComponent<UISprite>();
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
-		return go;
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using static Wiring;
 
 /// <summary>
 /// The level scenes' prefabs: the Resources ones the code loads by path (the characters
@@ -43,16 +44,6 @@ public static class GamePrefabs
 		{
 			return db.QueryScalars<int>("SELECT DISTINCT space_id FROM level_data");
 		}
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		return Wiring.Child(parent, name);
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Wiring.Add<T>(parent, name);
 	}
 
 	static Rigidbody Body(GameObject go, RigidbodyConstraints constraints)

@@ -1,5 +1,6 @@
 using System.Reflection;
 using UnityEngine;
+using static Wiring;
 
 /// <summary>
 /// The level scenes: NoARGameSceneBone (standard mode) and ARGameScene. Builds what the scene file
@@ -170,16 +171,6 @@ public static class GameScene
 		return am;
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		return Wiring.Child(parent, name);
-	}
-
-	static T Add<T>(GameObject parent, string name) where T : Component
-	{
-		return Wiring.Add<T>(parent, name);
-	}
-
 	static T Placeholder<T>() where T : Component
 	{
 		GameObject go = new GameObject(typeof(T).Name);
@@ -215,7 +206,7 @@ public static class GameScene
 	}
 
 	/// <summary>A tappable button whose click calls target.method, as a scene's UIButton would.</summary>
-	static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
+	internal static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
 	{
 		GameObject go = Child(parent, name);
 		go.AddComponent<UISprite>();
