@@ -42,13 +42,6 @@ namespace Tests
         static void Active(params GameObject[] objects) => Assert.All(objects, o => Assert.True(o.activeSelf, o.name));
         static void Inactive(params GameObject[] objects) => Assert.All(objects, o => Assert.False(o.activeSelf, o.name));
 
-        /// <summary>Runs frames until a web reply has been handled.</summary>
-        static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 1000 && !done(); i++) { Thread.Sleep(10); Engine.Step(); }
-            Assert.True(done());
-        }
-
         static bool Clickable(LevelButtonScript b) => b.GetComponent<Collider>().enabled;
 
         [Fact]
@@ -72,7 +65,7 @@ namespace Tests
             LockPrivacy privacy = Find<LockPrivacy>("LockPrivacy");
             Assert.True(privacy.Block.activeSelf);
             // The version check reaches the server stand-in and stores its version.
-            WaitFor(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 1);
+            Assert.True(StepUntil(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 1));
 
             privacy.ClickRead();
             Assert.Contains(Engine.Log, l => l.StartsWith("OpenURL: ") && l.EndsWith("/doc/?lang=eng"));
@@ -91,7 +84,7 @@ namespace Tests
                 OpenMenu();
                 Assert.False(Find<LockPrivacy>("LockPrivacy").Block.activeSelf);
                 Assert.Contains(AdMobAndroid.Calls, c => c.StartsWith("createBanner("));
-                WaitFor(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 2);
+                Assert.True(StepUntil(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 2));
                 Engine.Reset();
                 OpenMenu();
                 Assert.True(Find<LockPrivacy>("LockPrivacy").Block.activeSelf);

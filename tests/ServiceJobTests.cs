@@ -27,13 +27,6 @@ namespace Tests
             return MenuHandler.instance;
         }
 
-        /// <summary>Runs frames until done (replies from the server stand-in come in on another thread).</summary>
-        static bool StepUntil(Func<bool> done, int frames = 2000)
-        {
-            for (int i = 0; i < frames && !done(); i++) { Engine.Step(); Thread.Sleep(5); }
-            return done();
-        }
-
         /// <summary>Runs frames for a while, for checks that something does NOT happen.</summary>
         static void StepFor(int frames = 40) => StepUntil(() => false, frames);
 

@@ -23,6 +23,13 @@ namespace Tests
             Engine.Reset();
         }
 
+        /// <summary>Runs frames until done (replies from the server stand-in come in on another thread).</summary>
+        protected static bool StepUntil(Func<bool> done, int frames = 2000)
+        {
+            for (int i = 0; i < frames && !done(); i++) { Engine.Step(); System.Threading.Thread.Sleep(5); }
+            return done();
+        }
+
         public virtual void Dispose()
         {
             Engine.Reset();
