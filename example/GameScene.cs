@@ -61,7 +61,7 @@ public static class GameScene
 		MovePanelScript pausePanel = Panel(ui, "PausePanel");
 		MovePanelScript loadingPanel = Panel(ui, "LoadingPanel");
 		MovePanelScript currencyPanel = Panel(ui, "CurrencyShopPanel");
-		CurrencyShopHandler currencyShop = Add<CurrencyShopHandler>(Inside(currencyPanel), "CurrencyShop");
+		CurrencyShopHandler currencyShop = MenuScene.CurrencyShop(Inside(currencyPanel));
 		BackButtonScript currencyBack = Add<BackButtonScript>(Inside(currencyPanel), "Back");
 		currencyBack.gameObject.AddComponent<BoxCollider>();
 		// Bank labels keep the currency shop's change events subscribed.
@@ -407,6 +407,12 @@ public static class GameScene
 		f.NoMoneyPopup = Child(go, "NoMoneyPopup");
 		Button(f.NoMoneyPopup, "Close", f, "OnNoMoneyPopupClose");
 		f.NoMoneyPopup.SetActive(false);
+		Button(go, "BuyEnergy", f, "OnOpenEnergyPopup");
+		f.BuyEnergyPopup = Child(go, "BuyEnergyPopup");
+		Button(f.BuyEnergyPopup, "BuyOneEnergy", f, "OnBuyOneEnergy");
+		Button(f.BuyEnergyPopup, "BuyAllEnergy", f, "OnBuyAllEnergy");
+		Button(f.BuyEnergyPopup, "CancelBuyEnergy", f, "OnCancelBuyEnergy");
+		f.BuyEnergyPopup.SetActive(false);
 		GameObject timer = Child(Child(go, "EnergyTimerBox"), "EnergyTimer");
 		timer.AddComponent<UILabel>();
 		f.EnergyTimer = timer.AddComponent<EnergyTimerScript>();

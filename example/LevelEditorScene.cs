@@ -36,5 +36,10 @@ public static class LevelEditorScene
 				return go;
 			});
 		}
+
+		// The editor's buttons.
+		GameObject ui = new GameObject("UI Root");
+		foreach (string method in new[] { "LoadLevelData", "SaveLevelData", "DeleteLevelData", "InsertLevel", "RemoveLevel" })
+			GameScene.Button(ui, method + "Button", script, method);
 	}
 }

@@ -36,7 +36,9 @@ public static class MenuScene
 		Button(m.MainMenuContainer, "StartButton", m, "OnGameStart");
 		Button(m.MainMenuContainer, "SettingsButton", m, "OnSettingsOpen");
 		Button(m.MainMenuContainer, "ShopButton", m, "OnShopOpen");
+		Button(m.MainMenuContainer, "AboutButton", m.AboutPanel, "Appear");
 		Button(m.NewGameContainer, "NoARPlayButton", m, "OnNoARSelected");
+		Button(m.NewGameContainer, "NewGameBackButton", m, "OnNewGameMenuClose");
 		m.ARPlayButton = Wiring.Child(m.NewGameContainer, "ARPlayButton");
 		m.ARPlayButton.AddComponent<UIEventTrigger>();
 		m.ARPlayButton.AddComponent<ButtonSoundScript>();
@@ -45,6 +47,7 @@ public static class MenuScene
 		m.PlayButton = Button(m.CharacterContainer, "PlayButton", m, "OnCharacterPressed");
 		m.RestoreButton = Button(m.CharacterContainer, "RestoreButton", m, "OnRestoreEnergyPressed");
 		m.BuyButton = Button(m.CharacterContainer, "BuyButton", m, "OnBuyCharPressed");
+		Button(m.CharacterContainer, "CharacterBackButton", m, "OnCharacterMenuClose");
 		m.CharacterPrice = Wiring.Add<UILabel>(Wiring.Child(m.CharacterContainer, "PriceGroup"), "CharacterPrice");
 		LabelLanguageScript title = Wiring.Add<LabelLanguageScript>(m.MainMenuContainer, "Title");
 		title.gameObject.AddComponent<UILabel>();
@@ -61,6 +64,19 @@ public static class MenuScene
 		m.EnergyTimer = Wiring.Add<EnergyTimerScript>(Wiring.Child(main, "EnergyTimerGroup"), "EnergyTimer");
 		m.EnergyTimer.gameObject.AddComponent<UILabel>();
 		m.EnergyTimer.transform.parent.gameObject.SetActive(false);
+		Button(main, "EnergyButton", m, "OnOpenEnergyPopup");
+		m.BuyEnergyPopup = Wiring.Child(root, "BuyEnergyPopup");
+		Button(m.BuyEnergyPopup, "BuyOneEnergyButton", m, "OnBuyOneEnergy");
+		Button(m.BuyEnergyPopup, "BuyAllEnergyButton", m, "OnBuyAllEnergy");
+		Button(m.BuyEnergyPopup, "CancelBuyEnergyButton", m, "OnCancelBuyEnergy");
+		m.BuyCharPopup = Wiring.Child(root, "BuyCharPopup");
+		Button(m.BuyCharPopup, "BuyCharAcceptButton", m, "OnBuyCharAccepted");
+		Button(m.BuyCharPopup, "BuyCharCancelButton", m, "OnBuyCharCanceled");
+		m.BuyCharNoMoneyPopup = Wiring.Child(root, "BuyCharNoMoneyPopup");
+		Button(m.BuyCharNoMoneyPopup, "BuyCharNoMoneyCloseButton", m, "OnBuyCharNoMoneyClose");
+		Button(m.BuyCharNoMoneyPopup, "BuyCharBuyMoneyButton", m, "OnBuyCharBuyMoney");
+		m.ARForbiddenPopup = Wiring.Child(root, "ARForbiddenPopup");
+		Button(m.ARForbiddenPopup, "ARForbiddenCloseButton", m, "OnARForbiddenClose");
 		RankContainerScript rank = Wiring.Add<RankContainerScript>(main, "RankContainer");
 		rank.RankInfoLabel = Wiring.Add<UILabel>(rank.gameObject, "RankInfo");
 		rank.RankInfoLabel.gameObject.AddComponent<TweenAlpha>();
@@ -80,32 +96,21 @@ public static class MenuScene
 		GameObject settingsBox = Box(m.SettingsPanel);
 		settings.RusButton = LanguageButton(settingsBox, "RusButton");
 		settings.EngButton = LanguageButton(settingsBox, "EngButton");
-		m.PromoPopup = settings.PromoPopup = Wiring.Add<PromoPopupScript>(settingsBox, "PromoPopup");
-		Wiring.Add<SaveFilesHandler>(settingsBox, "DeleteSavesButton");
+		m.PromoPopup = settings.PromoPopup = Promo(settingsBox);
+		Button(settingsBox, "PromoButton", settings, "OnPromoPressed");
+		Button(settingsBox, "DeleteSavesButton", Wiring.Add<SaveFilesHandler>(settingsBox, "SaveFiles"), "DeleteAllPlayerPrefs");
 		Button(settingsBox, "CloseButton", m, "OnSettingsClose");
 		Wiring.Add<OpenLinkScript>(Box(m.AboutPanel), "SiteLink").URL = "http://example.com/";
+		Button(Box(m.AboutPanel), "AboutCloseButton", m.AboutPanel, "Disappear");
 
-		// Currency shop: three rows for bones, three for coins.
-		CurrencyShopHandler shop = m.CurrencyShop = Wiring.Add<CurrencyShopHandler>(Box(m.CurrencyShopPanel), "CurrencyShop");
-		Catalogue(shop);
-		shop.CoinsContainer = Wiring.Child(shop.gameObject, "CoinsContainer");
-		shop.BonesContainer = Wiring.Child(shop.gameObject, "BonesContainer");
-		shop.CoinCounts = Labels(shop.CoinsContainer, "CoinCount");
-		shop.CoinsPrices = Labels(shop.CoinsContainer, "CoinsPrice");
-		shop.BonesCounts = Labels(shop.BonesContainer, "BonesCount");
-		shop.BonesPrices = Labels(shop.BonesContainer, "BonesPrice");
-		shop.BuyBonesButtons = new BuyBonesButtonScript[3];
-		shop.BuyCoinsButtons = new BuyCoinsButtonScript[3];
-		for (int i = 0; i < 3; i++)
-		{
-			shop.BuyBonesButtons[i] = Wiring.Add<BuyBonesButtonScript>(shop.BonesContainer, "BuyBones" + i);
-			shop.BuyBonesButtons[i].Type = (ShopBonesType)i;
-			shop.BuyCoinsButtons[i] = Wiring.Add<BuyCoinsButtonScript>(shop.CoinsContainer, "BuyCoins" + i);
-			shop.BuyCoinsButtons[i].Type = (ShopCoinsType)i;
-		}
+		CurrencyShopHandler shop = m.CurrencyShop = CurrencyShop(Box(m.CurrencyShopPanel));
+		BonusShop(root, m.MainMenuContainer);
 
-		// Achievements: a grid in a scroll view, the shared info popup, the item prefab.
+		// Achievements: a grid in a scroll view, the shared info popup, the item prefab; the
+		// main menu's button shows the panel and fills it.
 		AchievementsHandler ach = Wiring.Add<AchievementsHandler>(Box(m.AchievementsPanel), "Achievements");
+		Button(m.MainMenuContainer, "AchievementsButton", m.AchievementsPanel, "Appear").GetComponent<UIButton>().onClick.Add(new EventDelegate(ach, "InitAchievements"));
+		Button(ach.gameObject, "AchievementsCloseButton", ach, "CloseAchievementsPanel").GetComponent<UIButton>().onClick.Add(new EventDelegate(m.AchievementsPanel, "Disappear"));
 		ach.Grid = Wiring.Add<UIGrid>(Wiring.Add<UIScrollView>(ach.gameObject, "ScrollView").gameObject, "Grid");
 		ach.Grid.maxPerLine = 3;
 		ach.InfoPopup = Wiring.Add<AchievementInfoPopup>(ach.gameObject, "InfoPopup").gameObject;
@@ -114,7 +119,12 @@ public static class MenuScene
 
 		// Level map: four segment buttons, four segments whose levels follow RepairStage.
 		GameObject global = Box(m.GlobalLevelsPanel), levels = Box(m.LevelPanel);
-		levels.AddComponent<LevelPanelScript>();
+		LevelPanelScript levelPanel = levels.AddComponent<LevelPanelScript>();
+		Button(levels, "InfBonesButton", levelPanel, "OnInfBonesPressed");
+		levelPanel.InfBonesPopup = Wiring.Child(levels, "InfBonesPopup");
+		Button(levelPanel.InfBonesPopup, "InfBonesCloseButton", levelPanel, "OnInfBonesPopupClose");
+		Button(global, "GlobalLevelsCloseButton", m, "OnGlobalLevelsClose");
+		Button(levels, "LevelSegmentCloseButton", m, "OnLevelSegmentClose");
 		m.LevelsSegments = new LevelsSegmentScript[4];
 		m.LevelsSegmentButtons = new LevelsSegmentButtonScript[4];
 		m.LevelIconsContainers = new GameObject[4];
@@ -123,17 +133,23 @@ public static class MenuScene
 		{
 			m.LevelsSegmentButtons[s] = Wiring.Add<LevelsSegmentButtonScript>(global, "SegmentButton" + s);
 			m.LevelsSegmentButtons[s].SegmentId = s;
+			m.LevelsSegmentButtons[s].LockedButton = Button(m.LevelsSegmentButtons[s].gameObject, "LockedButton", m, "OnLockedSegmentClicked");
 			m.LevelsSegments[s] = Segment(levels, s, s == 0 ? 0 : stages[s - 1], stages[s] - 1);
 			m.LevelIconsContainers[s] = Wiring.Child(m.LevelsSegments[s].gameObject, "LevelIcons");
 		}
 		RepairPopupScript repair = Wiring.Add<RepairPopupScript>(levels, "RepairPopup");
 		m.RepairPopup = repair.gameObject;
+		repair.FixButton = Button(repair.gameObject, "FixButton", repair, "OnFixPressed");
+		repair.CancelButton = Button(repair.gameObject, "CancelButton", repair, "OnCancelPressed");
 		repair.Models = new GameObject[4];
 		for (int i = 0; i < 4; i++) repair.Models[i] = Wiring.Child(repair.gameObject, "Model" + i);
 		repair.BatteryIcon = Wiring.Add<UISprite>(Wiring.Child(repair.gameObject, "Battery"), "BatteryIcon");
 
 		// Outside the menu: the privacy gate, the persistent audio and Facebook.
-		Wiring.Add<LockPrivacy>(root, "LockPrivacy");
+		LockPrivacy privacy = Wiring.Add<LockPrivacy>(root, "LockPrivacy");
+		privacy.Block = Wiring.Child(privacy.gameObject, "Block");
+		Button(privacy.Block, "PrivacyYesButton", privacy, "ClickYes");
+		Button(privacy.Block, "PrivacyReadButton", privacy, "ClickRead");
 		if (!AudioManager.instance) GameScene.AddAudioManager();
 		if (!UnityEngine.Object.FindObjectOfType<FacebookController>()) new GameObject("FacebookController").AddComponent<FacebookController>();
 
@@ -141,9 +157,8 @@ public static class MenuScene
 		foreach (UITweener t in root.GetComponentsInChildren<UITweener>(true)) t.enabled = false;
 		foreach (RepairButtonScript r in root.GetComponentsInChildren<RepairButtonScript>(true)) r.Deactivate();
 		Hide(m.RepairPopup, m.NewSegmentPopup, m.EndGamePopup, m.LockedSegmentPopup, m.BuyEnergyPopup, m.BuyCharPopup,
-			m.BuyCharNoMoneyPopup, m.ARForbiddenPopup, m.SoonLabel, repair.Lightning, shop.AcceptBonesPopup, shop.AcceptCoinsPopup,
-			shop.NotEnoughMoneyPopup, shop.NoConnectionPopup, m.PromoPopup.SendPopup, m.PromoPopup.ErrorPopup,
-			m.PromoPopup.SuccessPopup, levels.GetComponent<LevelPanelScript>().InfBonesPopup, ach.InfoPopup);
+			m.BuyCharNoMoneyPopup, m.ARForbiddenPopup, m.SoonLabel, repair.Lightning, m.PromoPopup.SendPopup, m.PromoPopup.ErrorPopup,
+			m.PromoPopup.SuccessPopup, levelPanel.InfBonesPopup, ach.InfoPopup);
 	}
 
 	static MovePanelScript Panel(GameObject parent, string name)
@@ -161,7 +176,7 @@ public static class MenuScene
 	}
 
 	/// <summary>A button whose onClick calls target.method, with the click sound.</summary>
-	static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
+	internal static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
 	{
 		GameObject go = Wiring.Child(parent, name);
 		go.AddComponent<BoxCollider>();
@@ -231,11 +246,130 @@ public static class MenuScene
 		foreach (GameObject go in objects) go.SetActive(false);
 	}
 
-	/// <summary>The store's catalogue (the billing plug-in's own settings): the coin packs the shop sells.</summary>
-	static void Catalogue(CurrencyShopHandler shop)
+	/// <summary>The store's catalogue (the billing plug-in's own settings): the packs a shop sells.</summary>
+	static void Catalogue(string[] ids, string title)
 	{
-		string[] ids = (string[])typeof(CurrencyShopHandler).GetField("_shopCoinsIds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop);
 		decimal[] prices = { 59m, 283m, 590m };
-		for (int i = 0; i < ids.Length; i++) Unibiller.AddProduct(ids[i], "Coins " + (i + 1), prices[i]);
+		for (int i = 0; i < ids.Length; i++) Unibiller.AddProduct(ids[i], title + " " + (i + 1), prices[i]);
+	}
+
+	/// <summary>A popup that starts hidden.</summary>
+	static GameObject Popup(GameObject parent, string name)
+	{
+		GameObject go = Wiring.Child(parent, name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>
+	/// The currency shop, in the menu and in the level scenes: its tabs, three rows for bones and
+	/// three for coins, and its popups with their buttons.
+	/// </summary>
+	public static CurrencyShopHandler CurrencyShop(GameObject parent)
+	{
+		CurrencyShopHandler shop = Wiring.Add<CurrencyShopHandler>(parent, "CurrencyShop");
+		Catalogue((string[])typeof(CurrencyShopHandler).GetField("_shopCoinsIds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop), "Coins");
+		shop.CoinsTitle = Button(shop.gameObject, "CoinsTab", shop, "OnCoinsShopChosen").AddComponent<UISprite>();
+		shop.BonesTitle = Button(shop.gameObject, "BonesTab", shop, "OnBonesShopChosen").AddComponent<UISprite>();
+		shop.CoinsContainer = Wiring.Child(shop.gameObject, "CoinsContainer");
+		shop.BonesContainer = Wiring.Child(shop.gameObject, "BonesContainer");
+		shop.CoinCounts = Labels(shop.CoinsContainer, "CoinCount");
+		shop.CoinsPrices = Labels(shop.CoinsContainer, "CoinsPrice");
+		shop.BonesCounts = Labels(shop.BonesContainer, "BonesCount");
+		shop.BonesPrices = Labels(shop.BonesContainer, "BonesPrice");
+		shop.BuyBonesButtons = new BuyBonesButtonScript[3];
+		shop.BuyCoinsButtons = new BuyCoinsButtonScript[3];
+		for (int i = 0; i < 3; i++)
+		{
+			shop.BuyBonesButtons[i] = Wiring.Add<BuyBonesButtonScript>(shop.BonesContainer, "BuyBones" + i);
+			shop.BuyBonesButtons[i].Type = (ShopBonesType)i;
+			shop.BuyCoinsButtons[i] = Wiring.Add<BuyCoinsButtonScript>(shop.CoinsContainer, "BuyCoins" + i);
+			shop.BuyCoinsButtons[i].Type = (ShopCoinsType)i;
+		}
+		shop.AcceptBonesPopup = Popup(shop.gameObject, "AcceptBonesPopup");
+		shop.AcceptBonesLabel = Wiring.Add<UILabel>(shop.AcceptBonesPopup, "AcceptBonesLabel");
+		Button(shop.AcceptBonesPopup, "AcceptBonesButton", shop, "OnBonesPurchaseAccept");
+		Button(shop.AcceptBonesPopup, "DeclineBonesButton", shop, "OnBonesPurchaseDecline");
+		shop.AcceptCoinsPopup = Popup(shop.gameObject, "AcceptCoinsPopup");
+		shop.AcceptCoinsLabel = Wiring.Add<UILabel>(shop.AcceptCoinsPopup, "AcceptCoinsLabel");
+		Button(shop.AcceptCoinsPopup, "AcceptCoinsCloseButton", shop, "OnAcceptCoinsClose");
+		shop.NotEnoughMoneyPopup = Popup(shop.gameObject, "NotEnoughMoneyPopup");
+		Button(shop.NotEnoughMoneyPopup, "NoMoneyCloseButton", shop, "OnNoMoneyPopupClose");
+		shop.NoConnectionPopup = Popup(shop.gameObject, "NoConnectionPopup");
+		Button(shop.NoConnectionPopup, "NoConnectionCloseButton", shop, "OnNoConnectionPopupClose");
+		return shop;
+	}
+
+	/// <summary>The promo popup: the send popup with the code's input, and the two result popups.</summary>
+	static PromoPopupScript Promo(GameObject parent)
+	{
+		PromoPopupScript promo = Wiring.Add<PromoPopupScript>(parent, "PromoPopup");
+		promo.SendPopup = Wiring.Child(promo.gameObject, "SendPopup");
+		promo.InputLabel = Wiring.Add<UILabel>(promo.SendPopup, "InputLabel");
+		Button(promo.SendPopup, "SendButton", promo, "OnSendPressed");
+		Button(promo.SendPopup, "PromoBackButton", promo, "OnBackPressed");
+		promo.ErrorPopup = Wiring.Child(promo.gameObject, "ErrorPopup");
+		Button(promo.ErrorPopup, "ErrorOkayButton", promo, "OnErrorOkayPressed");
+		promo.SuccessPopup = Wiring.Child(promo.gameObject, "SuccessPopup");
+		Button(promo.SuccessPopup, "SuccessOkayButton", promo, "OnSuccessOkayPressed");
+		return promo;
+	}
+
+	/// <summary>
+	/// The bonus and upgrade shop (ShopHandler) on a panel of its own, which a main-menu button
+	/// shows and fills: three sections with arrows, the bones packs, and the buy popup's counter.
+	/// </summary>
+	static void BonusShop(GameObject root, GameObject menu)
+	{
+		MovePanelScript panel = Panel(root, "BonusShopPanel");
+		GameObject box = Box(panel);
+		ShopHandler shop = Wiring.Add<ShopHandler>(box, "BonusShop");
+		Catalogue(shop.ShopBonesIds, "Bones");
+		Button(menu, "BonusShopButton", panel, "Appear").GetComponent<UIButton>().onClick.Add(new EventDelegate(shop, "InitShop"));
+		Button(box, "BonusShopCloseButton", panel, "Disappear");
+		Button(box, "NextSectionButton", shop, "OnNextSectionPressed");
+		Button(box, "PreviousSectionButton", shop, "OnPreviousSectionPressed");
+
+		shop.BuyPopup = Panel(box, "BuyPopup");
+		ShopCounterScript counter = shop.BuyPopup.gameObject.AddComponent<ShopCounterScript>();
+		GameObject popup = Box(shop.BuyPopup);
+		counter.Counter = Popup(popup, "Counter");
+		counter.AddButton = Button(counter.Counter, "AddButton", counter, "OnAddCounter").GetComponent<UIButton>();
+		counter.AddButton.gameObject.AddComponent<UISprite>();
+		counter.SubtractButton = Button(counter.Counter, "SubtractButton", counter, "OnSubtractCounter").GetComponent<UIButton>();
+		Button(popup, "AcceptPurchaseButton", counter, "OnAcceptPurchase");
+		Button(popup, "DeclinePurchaseButton", counter, "OnDeclinePurchase");
+
+		GameObject view = Wiring.Add<UIScrollView>(box, "ScrollView").gameObject;
+		shop.ItemsSection = Wiring.Add<UIGrid>(view, "BONUSES").gameObject;
+		shop.UpgradesSection = Wiring.Add<UIGrid>(view, "UPGRADES").gameObject;
+		shop.BonesSection = Wiring.Add<UIGrid>(view, "BONES").gameObject;
+		shop.ShopSections = new[] { shop.ItemsSection, shop.UpgradesSection, shop.BonesSection };
+		for (int i = 0; i < 3; i++) Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i).Type = (ShopBonesType)i;
+		Hide(shop.UpgradesSection, shop.BonesSection);
+		shop.BonesLabels = new[] { Wiring.Add<UILabel>(box, "BonesLabel") };
+		shop.AchievementNotificator = Wiring.Add<AchievementNotificationScript>(box, "AchievementNotification");
+		shop.AchievementNotificator.gameObject.AddComponent<TweenPosition>();
+		shop.ShopItemPrefab = Engine.Asset(() =>
+		{
+			GameObject go = new GameObject("ShopItem");
+			go.AddComponent<UIStretch>();
+			Wiring.Fill(go.AddComponent<ShopItemScript>());
+			return go;
+		});
+		shop.ShopUpgradePrefab = Engine.Asset(() =>
+		{
+			GameObject go = new GameObject("ShopUpgrade");
+			go.AddComponent<UIStretch>();
+			go.AddComponent<UIButton>();
+			go.AddComponent<UIProgressBar>();
+			ShopUpgradeScript up = go.AddComponent<ShopUpgradeScript>();
+			up.UpgradeBar = Wiring.Add<UISprite>(go, "UpgradeBar");
+			up.UpgradeBar.gameObject.AddComponent<UIStretch>();
+			up.Price = Wiring.Add<UILabel>(Wiring.Child(go, "PriceGroup"), "Price");
+			Wiring.Fill(up);
+			up.Locker.SetActive(false);
+			return go;
+		});
 	}
 }

@@ -18,6 +18,8 @@ namespace Tests
             return LevelEditorScript.instance;
         }
 
+        static void Tap(string button) => Assert.True(UICamera.Tap(GameObject.Find(button + "Button")));
+
         static DatabaseHandler Db => DatabaseHandler.Instance;
 
         static List<(int, float, float, float)> Rows(int level) =>
@@ -35,23 +37,23 @@ namespace Tests
             int levels = 24, objects4 = Db.GetLevelObjects(4).Count;
 
             // Load: one object per row under the grid, of the stored type at the stored position.
-            editor.LoadLevelData();
+            Tap("LoadLevelData");
             var placed = editor.Grid.GetComponentsInChildren<ObjectToSaveScript>().ToList();
             Assert.Equal(stored, placed.Select(p => ((int)p.Type, p.transform.localPosition.x, p.transform.localPosition.y, p.transform.localPosition.z)).OrderBy(r => r).ToList());
             Engine.Step();
 
             // Delete, move one object, hide another, save: the active objects are written back.
-            editor.DeleteLevelData();
+            Tap("DeleteLevelData");
             Assert.Empty(Db.GetLevelObjects(3));
             placed[0].transform.localPosition = new Vector3(1f, 2f, 3f);
             placed[1].gameObject.SetActive(false);
-            editor.SaveLevelData();
+            Tap("SaveLevelData");
             var saved = Rows(3);
             Assert.Equal(stored.Count - 1, saved.Count);
             Assert.Contains(((int)placed[0].Type, 1f, 2f, 3f), saved);
 
             // Insert at 3: the later levels move up one, the new level 3 gets the grid's objects.
-            editor.InsertLevel();
+            Tap("InsertLevel");
             Assert.NotNull(Db.GetLevelData(levels));
             Assert.Equal(3, Db.GetLevelData(3).Id);
             Assert.Equal(saved, Rows(3));
@@ -59,7 +61,7 @@ namespace Tests
             Assert.Equal(objects4, Db.GetLevelObjects(5).Count);
 
             // Remove 3: back to 24 levels, the old level 3 (as saved) at 3 again.
-            editor.RemoveLevel();
+            Tap("RemoveLevel");
             Assert.Null(Db.GetLevelData(levels));
             Assert.Equal(saved, Rows(3));
             Assert.Equal(objects4, Db.GetLevelObjects(4).Count);
@@ -74,7 +76,7 @@ namespace Tests
             editor.LevelId = 0;
             editor.SaveObjects += () => { };
 
-            editor.InsertLevel();
+            Tap("InsertLevel");
             Assert.Empty(Db.GetLevelObjects(0));
             Assert.Null(Db.GetLevelData(0).Description);
             for (int l = 0; l < 24; l++)
@@ -82,7 +84,7 @@ namespace Tests
                 Assert.Equal(before[l], Level(l + 1));
             }
 
-            editor.RemoveLevel();
+            Tap("RemoveLevel");
             Assert.Equal(before, Snapshot());
             Assert.Null(Db.GetLevelData(24));
         }

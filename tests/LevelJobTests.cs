@@ -507,6 +507,14 @@ namespace Tests
             Assert.True(fail.ByLivesLabel.activeSelf);
             Assert.True(fail.ContinueContainer.activeSelf);
             Assert.Equal(4, LH.CurrentEnergy);
+
+            // The popup's energy shop: one unit for 10 coins fills the bar.
+            LH.BankCoins = 10;
+            Tap(Button(fail, "BuyEnergy"));
+            Assert.Equal("10", fail.OneEnergyPrice.text);
+            Tap(Button(fail, "BuyEnergyPopup/BuyOneEnergy"));
+            Assert.Equal((5, 0), (LH.CurrentEnergy, LH.BankCoins));
+            Assert.False(fail.BuyEnergyPopup.activeSelf);
         }
 
         [Fact]

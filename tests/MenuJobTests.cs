@@ -67,9 +67,9 @@ namespace Tests
             // The version check reaches the server stand-in and stores its version.
             Assert.True(StepUntil(() => PlayerPrefs.GetInt("PrivacyAgreeServVer") == 1));
 
-            privacy.ClickRead();
+            Tap(Find("PrivacyReadButton"));
             Assert.Contains(Engine.Log, l => l.StartsWith("OpenURL: ") && l.EndsWith("/doc/?lang=eng"));
-            privacy.ClickYes();
+            Tap(Find("PrivacyYesButton"));
             Assert.False(privacy.Block.activeSelf);
             Assert.Equal(1, PlayerPrefs.GetInt("IsPrivacyAgree"));
             Assert.Equal(1, PlayerPrefs.GetInt("PrivacyAgreeLocalVer"));
@@ -150,7 +150,7 @@ namespace Tests
             Assert.True(menu.LogoTween.enabled);
             Tap(Find("StartButton"));
             Active(menu.NewGameContainer); Inactive(menu.MainMenuContainer);
-            menu.OnNewGameMenuClose();
+            Tap(Find("NewGameBackButton"));
             Assert.True(menu.MainMenuContainer.activeSelf);
             Assert.Equal(1, LH.SessionsCount);
 
@@ -179,7 +179,7 @@ namespace Tests
             Tap(Find("StartButton"));
             Tap(menu.ARPlayButton);
             Active(menu.ARForbiddenPopup); Inactive(menu.CharacterContainer);
-            menu.OnARForbiddenClose();
+            Tap(Find("ARForbiddenCloseButton"));
             Assert.False(menu.ARForbiddenPopup.activeSelf);
 
             Tap(Find("NoARPlayButton"));
@@ -222,7 +222,7 @@ namespace Tests
             Assert.Equal("Firer", menu.CharacterName.text);
             Active(menu.SoonLabel); Inactive(menu.BuyButton, menu.PlayButton);
 
-            menu.OnCharacterMenuClose();
+            Tap(Find("CharacterBackButton"));
             Active(menu.Dogs[0]); Inactive(menu.CharacterContainer);
             NoErrors();
         }
@@ -237,7 +237,7 @@ namespace Tests
             Tap(menu.BuyButton);
             Assert.True(menu.BuyCharPopup.activeSelf);
             Assert.Equal("Buy Simka ?", menu.BuyCharLabel.text);
-            menu.OnBuyCharAccepted();
+            Tap(Find("BuyCharAcceptButton"));
             Assert.False(menu.BuyCharPopup.activeSelf);
             Assert.Equal(50, LH.BankCoins);
             Assert.Equal(50, PlayerPrefs.GetInt("BankCoins"));
@@ -250,7 +250,7 @@ namespace Tests
             Seconds(0.6f);
             Tap(menu.BuyButton);
             Active(menu.BuyCharNoMoneyPopup); Inactive(menu.BuyCharPopup);
-            menu.OnBuyCharBuyMoney();
+            Tap(Find("BuyCharBuyMoneyButton"));
             Assert.False(menu.BuyCharNoMoneyPopup.activeSelf);
             Showing(menu.CurrencyShopPanel);
             Assert.Equal(50, LH.BankCoins);
@@ -277,13 +277,13 @@ namespace Tests
             Assert.Equal(6, menu.LevelsSegments[0].LevelContainer.GetComponentsInChildren<MeshRenderer>().Length);
             Assert.True(Find<RepairButtonScript>("RepairButton").Button.activeSelf);
 
-            menu.OnLevelSegmentClose();
+            Tap(Find("LevelSegmentCloseButton"));
             Engine.Step();
             Showing(menu.GlobalLevelsPanel);
             Assert.Equal(0, menu.LevelsSegments[0].LevelContainer.GetComponentsInChildren<MeshRenderer>().Length);
-            menu.OnLockedSegmentClicked();
+            Tap(menu.LevelsSegmentButtons[1].LockedButton);
             Assert.True(menu.LockedSegmentPopup.activeSelf);
-            menu.OnGlobalLevelsClose();
+            Tap(Find("GlobalLevelsCloseButton"));
             Showing(menu.MainMenuPanel);
 
             // Once segment 0 is repaired (its boundary level open), segment 1 opens with one level.
@@ -362,19 +362,19 @@ namespace Tests
             Saved("BankCoins", 45);
             Saved("CurrentEnergy", 2);
             MenuHandler menu = OpenMenu();
-            menu.OnOpenEnergyPopup();
+            Tap(Find("EnergyButton"));
             Assert.True(menu.BuyEnergyPopup.activeSelf);
             Assert.Equal("30", menu.AllEnergyPrice.text);
             Assert.Equal("10", menu.OneEnergyPrice.text);
-            menu.OnBuyOneEnergy();
+            Tap(Find("BuyOneEnergyButton"));
             Assert.False(menu.BuyEnergyPopup.activeSelf);
             Assert.Equal(35, LH.BankCoins);
             Assert.Equal(3, PlayerPrefs.GetInt("CurrentEnergy"));
             Assert.Equal(3, menu.EnergyLabel.Bars.Count(b => b.activeSelf));
 
-            menu.OnOpenEnergyPopup();
+            Tap(Find("EnergyButton"));
             Assert.Equal("20", menu.AllEnergyPrice.text);
-            menu.OnBuyAllEnergy();
+            Tap(Find("BuyAllEnergyButton"));
             Assert.Equal(15, PlayerPrefs.GetInt("BankCoins"));
             Assert.Equal(5, LH.CurrentEnergy);
             Assert.Equal("15", Find<UILabel>("BankCoins").text);
@@ -397,8 +397,8 @@ namespace Tests
             Showing(menu.GlobalLevelsPanel);
 
             // 5 coins buy no energy: the currency shop opens instead.
-            menu.OnOpenEnergyPopup();
-            menu.OnBuyOneEnergy();
+            Tap(Find("EnergyButton"));
+            Tap(Find("BuyOneEnergyButton"));
             Assert.True(Shown(menu.CurrencyShopPanel));
             Assert.Equal(1, LH.CurrentEnergy);
             Assert.Equal(5, LH.BankCoins);
@@ -420,7 +420,7 @@ namespace Tests
             Assert.Equal("10/10", popup.ProgressLabel.text);
             Active(popup.FixButton); Inactive(popup.CancelButton);
 
-            popup.OnFixPressed();
+            Tap(popup.FixButton);
             Assert.True(popup.Lightning.activeSelf);
             Seconds(2.2f);
             Assert.False(popup.gameObject.activeSelf);
@@ -468,12 +468,12 @@ namespace Tests
             Assert.Equal(new[] { "59 RUB", "283 RUB", "590 RUB" }, shop.CoinsPrices.Select(l => l.text));
             Assert.Equal(new[] { "50", "300", "1000" }, shop.CoinCounts.Select(l => l.text));
 
-            shop.OnBonesShopChosen();
+            Tap(shop.BonesTitle);
             Assert.True(shop.BonesContainer.activeSelf);
             Assert.Equal("button_green", shop.BonesTitle.spriteName);
             Assert.Equal(new[] { "25", "150", "500" }, shop.BonesPrices.Select(l => l.text));
             Assert.Equal(new[] { "500", "3000", "10000" }, shop.BonesCounts.Select(l => l.text));
-            shop.OnCoinsShopChosen();
+            Tap(shop.CoinsTitle);
             Assert.Equal("button_green", shop.CoinsTitle.spriteName);
 
             Tap(menu.CurrencyBackButton);
@@ -489,21 +489,21 @@ namespace Tests
             MenuHandler menu = OpenMenu();
             CurrencyShopHandler shop = menu.CurrencyShop;
             Tap(Find("ShopButton"));
-            shop.OnBonesShopChosen();
+            Tap(shop.BonesTitle);
             Tap(shop.BuyBonesButtons[1]);
             Assert.True(shop.AcceptBonesPopup.activeSelf);
             Assert.Equal("Buy 3000 batteries?", shop.AcceptBonesLabel.text);
-            shop.OnBonesPurchaseAccept();
+            Tap(Find("AcceptBonesButton"));
             Assert.False(shop.AcceptBonesPopup.activeSelf);
             Assert.Equal(3040, PlayerPrefs.GetInt("BankBones"));
             Assert.Equal(50, PlayerPrefs.GetInt("BankCoins"));
             Assert.Equal("3040", menu.BankBonesLabel.text);
             Assert.Equal("50", Find<UILabel>("BankCoins").text);
-            Assert.Equal("Buying", LastSfx.clip.name);
+            Assert.Contains(AudioManager.instance.GetComponents<AudioSource>(), a => a.clip?.name == "Buying" && a.isPlaying);
 
             Tap(shop.BuyBonesButtons[1]);
             Active(shop.NotEnoughMoneyPopup); Inactive(shop.AcceptBonesPopup);
-            shop.OnNoMoneyPopupClose();
+            Tap(Find("NoMoneyCloseButton"));
             Assert.False(shop.NotEnoughMoneyPopup.activeSelf);
             Assert.Equal(3040, LH.BankBones);
             NoErrors();
@@ -514,9 +514,10 @@ namespace Tests
         {
             Saved("CurrentRank", 2);
             Saved("Achievements", "105");
-            OpenMenu();
+            MenuHandler menu = OpenMenu();
             AchievementsHandler ach = Find<AchievementsHandler>("Achievements");
-            ach.InitAchievements();
+            Tap(Find("AchievementsButton"));
+            Showing(menu.MainMenuPanel, menu.AchievementsPanel);
             Assert.Equal(DatabaseHandler.Instance.GetAchievementsData().Count, ach.Grid.transform.childCount);
             AchievementItemScript first = ach._achievementItems[(AchievementType)101];
             AchievementItemScript rank4 = ach._achievementItems[(AchievementType)103];
@@ -538,7 +539,8 @@ namespace Tests
             Assert.Equal("Good flight I", info.Name.text);
             Assert.True(info.IsOpened);
             Assert.Equal(Vector3.one, info.transform.localScale);
-            ach.CloseAchievementsPanel();
+            Tap(Find("AchievementsCloseButton"));
+            Showing(menu.MainMenuPanel);
             NoErrors();
         }
 
@@ -562,7 +564,7 @@ namespace Tests
             Saved("BankCoins", 300);
             Rate(3, 3, 0);
             OpenMenu();
-            Find<SaveFilesHandler>("DeleteSavesButton").DeleteAllPlayerPrefs();
+            Tap(Find("DeleteSavesButton"));
             Assert.False(PlayerPrefs.HasKey("BankCoins"));
             Assert.False(PlayerPrefs.HasKey("LevelRatings"));
             Engine.Reset();
@@ -575,7 +577,9 @@ namespace Tests
         [Fact]
         public void J45_OpeningALink()
         {
-            OpenMenu();
+            MenuHandler menu = OpenMenu();
+            Tap(Find("AboutButton"));
+            Showing(menu.MainMenuPanel, menu.AboutPanel);
             Tap(Find("SiteLink"));
             Assert.Contains("OpenURL: http://example.com/", Engine.Log);
         }
@@ -632,14 +636,14 @@ namespace Tests
             Assert.Equal(!buys, menu.BuyCharNoMoneyPopup.activeSelf);
 
             LH.BankCoins = bonesCoins;
-            menu.CurrencyShop.OnBonesShopChosen();
+            Tap(menu.CurrencyShop.BonesTitle);
             Tap(menu.CurrencyShop.BuyBonesButtons[0]);
             Assert.Equal(buys, menu.CurrencyShop.AcceptBonesPopup.activeSelf);
             Assert.Equal(!buys, menu.CurrencyShop.NotEnoughMoneyPopup.activeSelf);
 
             LH.BankCoins = energyCoins;
-            menu.OnOpenEnergyPopup();
-            menu.OnBuyOneEnergy();
+            Tap(Find("EnergyButton"));
+            Tap(Find("BuyOneEnergyButton"));
             Assert.Equal(buys ? 5 : 4, LH.CurrentEnergy);
             Assert.Equal(buys ? 0 : 9, LH.BankCoins);
         }

@@ -39,22 +39,25 @@ namespace Tests
             MenuHandler menu = OpenMenu();
             Tap(GameObject.Find("SettingsButton"));
             SettingsPanelScript settings = menu.SettingsPanel.GetComponent<SettingsPanelScript>();
-            settings.OnPromoPressed();
+            Tap(GameObject.Find("PromoButton"));
             PromoPopupScript promo = settings.PromoPopup;
             Assert.True(promo.SendPopup.activeSelf);
 
             promo.InputLabel.text = "SPACE100";
-            promo.OnSendPressed();
+            Tap(GameObject.Find("SendButton"));
             Assert.True(StepUntil(() => promo.SuccessPopup.activeSelf));
             Assert.False(promo.SendPopup.activeSelf);
             Assert.Contains("PROMO: {\"bones\":100}", Engine.Log);
-            promo.OnSuccessOkayPressed();
+            Tap(GameObject.Find("SuccessOkayButton"));
 
             promo.InputLabel.text = "NOSUCHCODE";
-            promo.OnSendPressed();
+            Tap(GameObject.Find("SendButton"));
             Assert.True(StepUntil(() => promo.ErrorPopup.activeSelf));
             Assert.False(promo.SendPopup.activeSelf);
             Assert.Equal(sent + 2, PromoRequests());
+            Tap(GameObject.Find("ErrorOkayButton"));
+            Tap(GameObject.Find("PromoBackButton"));
+            Assert.False(promo.SendPopup.activeSelf);
         }
 
         static int PromoRequests()
@@ -123,61 +126,15 @@ namespace Tests
             Assert.False(LogHandler.instance.AdsOffFlag);
         }
 
-        /// <summary>The legacy shop's objects, as a scene would hold them (no builder has it).</summary>
-        static ShopHandler BuildShop()
-        {
-            GameObject root = new GameObject("Shop");
-            ShopHandler shop = root.AddComponent<ShopHandler>();
-            GameObject popup = Wiring.Child(root, "BuyPopup");
-            Wiring.Add<UIWidget>(popup, "Container");
-            shop.BuyPopup = popup.AddComponent<MovePanelScript>();
-            ShopCounterScript counter = popup.AddComponent<ShopCounterScript>();
-            counter.AddButton = Wiring.Add<UIButton>(popup, "AddButton");
-            counter.AddButton.gameObject.AddComponent<UISprite>();
-            GameObject view = Wiring.Add<UIScrollView>(root, "ScrollView").gameObject;
-            shop.ItemsSection = Wiring.Add<UIGrid>(view, "BONUSES").gameObject;
-            shop.UpgradesSection = Wiring.Add<UIGrid>(view, "UPGRADES").gameObject;
-            shop.BonesSection = Wiring.Add<UIGrid>(view, "BONES").gameObject;
-            shop.ShopSections = new[] { shop.ItemsSection, shop.UpgradesSection, shop.BonesSection };
-            for (int i = 0; i < 3; i++) Wiring.Fill(Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i));
-            shop.BonesLabels = new[] { Wiring.Add<UILabel>(root, "BonesLabel") };
-            shop.AchievementNotificator = Wiring.Add<AchievementNotificationScript>(root, "AchievementNotification");
-            shop.AchievementNotificator.gameObject.AddComponent<TweenPosition>().enabled = false;
-            shop.ShopItemPrefab = Engine.Asset(() =>
-            {
-                GameObject go = new GameObject("ShopItem");
-                go.AddComponent<UIStretch>();
-                Wiring.Fill(go.AddComponent<ShopItemScript>());
-                return go;
-            });
-            shop.ShopUpgradePrefab = Engine.Asset(() =>
-            {
-                GameObject go = new GameObject("ShopUpgrade");
-                go.AddComponent<UIStretch>();
-                go.AddComponent<UIButton>();
-                go.AddComponent<UIProgressBar>();
-                ShopUpgradeScript up = go.AddComponent<ShopUpgradeScript>();
-                up.UpgradeBar = Wiring.Add<UISprite>(go, "UpgradeBar");
-                up.UpgradeBar.gameObject.AddComponent<UIStretch>();
-                up.Price = Wiring.Add<UILabel>(Wiring.Child(go, "PriceGroup"), "Price");
-                Wiring.Fill(up);
-                up.Locker.SetActive(false);
-                return go;
-            });
-            Wiring.FillAll(root);
-            return shop;
-        }
-
         [Fact]
         public void J24ShopSellsItemsAndUpgradesForBonesAndLocksUpgradesByRank()
         {
             OpenMenu();
-            ShopHandler shop = BuildShop();
-            Engine.Step();
+            ShopHandler shop = UnityEngine.Object.FindObjectOfType<ShopHandler>();
             LogHandler lh = LogHandler.instance;
             lh.BankBones = 400;
             lh.CurrentRank = 1;
-            shop.InitShop();
+            Tap(GameObject.Find("BonusShopButton"));
             Assert.Equal("400", shop.BonesLabels[0].text);
             ShopCounterScript counter = shop.BuyPopup.GetComponent<ShopCounterScript>();
 
@@ -185,21 +142,21 @@ namespace Tests
             ShopItemScript shield = shop.ItemsSection.GetComponentsInChildren<ShopItemScript>().Single(i => i.Item.Items[0] == 112);
             int shields = lh.CurrentBonuses[12];
             Tap(shield.gameObject);
-            Assert.True(counter.AddButton.isEnabled);
-            counter.OnAddCounter();
-            counter.OnAcceptPurchase();
+            Tap(counter.AddButton.gameObject);
+            Tap(GameObject.Find("AcceptPurchaseButton"));
             Assert.Equal(200, lh.BankBones);
             Assert.Equal(shields + 2, lh.CurrentBonuses[12]);
             Assert.Equal("200", shop.BonesLabels[0].text);
 
             // An upgrade of rank 1 (200, level 1 -> 2 for 50); one of rank 2 (300) shows its lock.
+            Tap(GameObject.Find("NextSectionButton"));
             ShopUpgradeScript[] upgrades = shop.UpgradesSection.GetComponentsInChildren<ShopUpgradeScript>();
             ShopUpgradeScript magnet = upgrades.Single(u => u.Upgrade.Id == 200), locked = upgrades.Single(u => u.Upgrade.Id == 300);
             Assert.False(magnet.Locker.activeSelf);
             Assert.True(locked.Locker.activeSelf);
             Assert.Equal("Rank 2", locked.LockerLabel.text);
             Tap(magnet.gameObject);
-            counter.OnAcceptPurchase();
+            Tap(GameObject.Find("AcceptPurchaseButton"));
             Assert.Equal(150, lh.BankBones);
             Assert.Equal(2, lh.CurrentBonusUpgrades[ShopItemType.MAGNETUPDATE_TIME]);
             Assert.Equal("100", magnet.Price.text);
