@@ -176,7 +176,7 @@ public static class MenuScene
 	}
 
 	/// <summary>A button whose onClick calls target.method, with the click sound.</summary>
-	internal static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
+	static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
 	{
 		GameObject go = Wiring.Child(parent, name);
 		go.AddComponent<BoxCollider>();
