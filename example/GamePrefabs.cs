@@ -127,13 +127,15 @@ public static class GamePrefabs
 		return s;
 	}
 
-	/// <summary>A bone or battery: BoneScript with its shine, renderers, a body and a solid collider.</summary>
+	/// <summary>A bone or battery: BoneScript with its shine, renderers, a body on continuous detection (the magnet pulls it through the character between steps) and a solid collider.</summary>
 	static GameObject Bone(string name, BatteryType type)
 	{
 		return Engine.Asset(() =>
 		{
 			GameObject go = new GameObject(name);
-			Body(go, RigidbodyConstraints.FreezeAll).mass = 1f;
+			Rigidbody rb = Body(go, RigidbodyConstraints.FreezeAll);
+			rb.mass = 1f;
+			rb.collisionDetectionMode = CollisionDetectionMode.Continuous;
 			go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
 			BoneScript bs = go.AddComponent<BoneScript>();
 			bs.Type = type;

@@ -406,6 +406,7 @@ public class GameHandler : MonoBehaviour {
     }
 
     _currentLevel = DatabaseHandler.Instance.GetLevelData(LogHandler.instance.CurrentLevelId); // Объявление текущего уровня
+    _currentRank = DatabaseHandler.Instance.GetRankData(LogHandler.instance.CurrentRank)[0];
     Debug.Log(_currentLevel.SpaceId);
     go = Resources.Load("Prefabs/NewSpace/SpaceScene_" + _currentLevel.SpaceId) as GameObject; // Объект сцены
     Instantiate(go);
@@ -817,6 +818,7 @@ public class GameHandler : MonoBehaviour {
     // Index 5 is the gravity goal. It counts only while the portal is still closed.
     if (!_portalOpenedFlag && _currentLevel.Scores[5] > 0) { // Портал не был открыт и цель по гравитации есть
       Scores[5]++; // Инкремент счета
+      GameInterface.OnScoreValueChanged(5, Scores[5]);
 
       if (!_portalOpenedFlag && CheckAims()) { // Если портала нет и цели выполнены
         OpenPortal(); // Открытие портала

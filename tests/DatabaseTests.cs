@@ -78,7 +78,7 @@ namespace Tests
                 Assert.Equal(id, level.Id);
                 Assert.Equal(6, level.AvailableSpawns.Count);
                 Assert.NotEmpty(level.IconIds);
-                Assert.Equal(0, level.RotateArea);
+                Assert.Equal(id >= log.RepairStage[2] ? 1 : 0, level.RotateArea);
                 Assert.True(level.ThreeStarsTime < level.TwoStarsTime);
                 Assert.All(level.PrizeIds, p => Assert.Equal(p.ToString(), db.GetShopItemData(p).Ids));
                 Assert.NotNull(db.GetLevelObject(id, (int)SpaceObjectType.BELKA));

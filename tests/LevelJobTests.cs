@@ -195,6 +195,14 @@ namespace Tests
             Assert.Equal("3", GH.GameInterface.LivesLabel.text);
             Assert.Equal(MusicClips.Flight1, AudioManager.instance.CurrentMusicClipName);
             Assert.Contains("Start", GH.Belka.GetComponent<Animator>().Triggers);
+            Assert.Equal(Quaternion.identity, GH.LevelGridController.Pivot.localRotation);
+            // A level of the last segment turns its area from take-off on.
+            Engine.Reset();
+            Launch(18);
+            Quaternion turned = GH.LevelGridController.Pivot.localRotation;
+            Assert.NotEqual(Quaternion.identity, turned);
+            Run(0.5f);
+            Assert.NotEqual(turned, GH.LevelGridController.Pivot.localRotation);
         }
 
         [Fact]
@@ -325,13 +333,14 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_GravityFieldPullsAndCountsTowardTheGoal()
+        public void J32_J33_GravityFieldPullsAndCountsTowardTheGoal()
         {
             Launch(14);
             AsteroidScript well = UnityEngine.Object.FindObjectsOfType<GravityScript>().Single().GetComponentInParent<AsteroidScript>();
             Belka.position = well.transform.position + Vector3.left * 1.5f;
             Run(0.2f);
             Assert.Equal(1, GH.Scores[5]);
+            Assert.Equal("1 /1", GH.GameInterface.ScoreLabels[1].text);
             Assert.True(Vector3.Distance(Belka.position, well.transform.position) < 1.5f);
         }
 
@@ -400,17 +409,20 @@ namespace Tests
             Use(ShopItemType.MAGNET);
             Assert.True(bomb.IsBalloon);
             Assert.Equal(0, LH.CurrentBonuses[0]);
-            // The magnet pulls the nearest battery toward the character; when it runs out, the batteries stay put.
+            // The magnet pulls the nearest battery into the character, then the next, until all are caught.
             Vector3 at = GH.Belka.MainCollider.transform.position;
             BoneScript near = Bones.OrderBy(b => Vector3.Distance(b.transform.position, at)).First();
             float d = Vector3.Distance(near.transform.position, at);
             Engine.Step(0.005f);
             Assert.Equal(d - 0.6f, Vector3.Distance(near.transform.position, at), 2);
+            // At the start's frame step the nearest two are in within a tenth of a second.
+            Run(0.1f);
+            Assert.True(near == null);
+            Assert.Equal("2 /7", GH.GameInterface.ScoreLabels[0].text);
             Run(10f);
             Assert.False(bomb.IsBalloon);
-            var still = Bones.Select(b => b.transform.position).ToList();
-            Run(0.5f);
-            Assert.Equal(still, Bones.Select(b => b.transform.position));
+            Assert.Empty(Bones);
+            Assert.Equal(7, GH.Scores[0]);
             // Restarted, the booster doubles the character's speed for the bonus time.
             Tap(GH.ResetButton);
             Tap(Button(GH.PausePanel, "Container/Restart"));
@@ -498,9 +510,10 @@ namespace Tests
         {
             Launch(22);
             // Two bombs and a rocket of the level, each after the hurt window of the last, take the three lives.
+            // The area turns about the start, so the character waits there, out of the hazards' way.
             var hazards = UnityEngine.Object.FindObjectsOfType<SpaceObjectScript>().Where(h => h.IsLevelObject && (h is BombScript || h is RocketScript)).ToList();
             Assert.Equal(3, hazards.Count);
-            foreach (SpaceObjectScript h in hazards) { Meet(h); Run(3.4f); }
+            foreach (SpaceObjectScript h in hazards) { Meet(h); Belka.localPosition = Vector3.zero; Run(3.4f); }
             FailGamePopupScript fail = GH.FailGamePopup;
             Assert.Equal(0, GH.PlayerLives);
             Assert.True(fail.gameObject.activeSelf);
