@@ -145,11 +145,12 @@ public static class MenuScene
 		for (int i = 0; i < 4; i++) repair.Models[i] = Wiring.Child(repair.gameObject, "Model" + i);
 		repair.BatteryIcon = Wiring.Add<UISprite>(Wiring.Child(repair.gameObject, "Battery"), "BatteryIcon");
 
-		// Outside the menu: the privacy gate, the persistent audio and Facebook.
+		// Outside the menu: the privacy gate, the server time, the persistent audio and Facebook.
 		LockPrivacy privacy = Wiring.Add<LockPrivacy>(root, "LockPrivacy");
 		privacy.Block = Wiring.Child(privacy.gameObject, "Block");
 		Button(privacy.Block, "PrivacyYesButton", privacy, "ClickYes");
 		Button(privacy.Block, "PrivacyReadButton", privacy, "ClickRead");
+		Wiring.Add<ServerTime>(root, "ServerTime");
 		if (!AudioManager.instance) GameScene.AddAudioManager();
 		if (!UnityEngine.Object.FindObjectOfType<FacebookController>()) new GameObject("FacebookController").AddComponent<FacebookController>();
 

@@ -162,6 +162,8 @@ public class LogHandler : MonoBehaviour {
 			}
 
 			SetClock(UnixNow());
+			// The server's signed time, when it answers, replaces the device's.
+			ServerTime.onGetTimeFromServer += OnGetTimeFromServer;
 			Load();
 			// Energy restored while the game was closed.
 			RestoreEnergy();
@@ -199,6 +201,11 @@ public class LogHandler : MonoBehaviour {
 	{
 		_quitFrame = Time.frameCount;
 		SaveCurrentBonuses();
+	}
+
+	private void OnDestroy()
+	{
+		ServerTime.onGetTimeFromServer -= OnGetTimeFromServer;
 	}
 
 	private void Load()
@@ -311,6 +318,11 @@ public class LogHandler : MonoBehaviour {
 	{
 		_clockStartUnixTime = unixTime;
 		_clockStartRealtime = Time.realtimeSinceStartup;
+	}
+
+	private void OnGetTimeFromServer(int sTime)
+	{
+		SetClock(sTime);
 	}
 
 	private static double UnixNow()

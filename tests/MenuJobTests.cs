@@ -334,13 +334,16 @@ namespace Tests
         [Fact]
         public void J16_EnergyShowsAndRestoresOverTime()
         {
-            double now = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+            // The menu's clock takes the server's time, which comes in whole seconds.
+            double now = GameServer.UnixTime();
             Saved("CurrentEnergy", 3);
             Saved("EnergyTime", (now - 590).ToString("R", CultureInfo.InvariantCulture));
             MenuHandler menu = OpenMenu();
             Assert.Equal(new[] { true, true, true, false, false }, menu.EnergyLabel.Bars.Select(b => b.activeSelf));
             Assert.True(menu.EnergyTimer.transform.parent.gameObject.activeSelf);
             Assert.Matches("^0:(09|10)$", menu.EnergyTimer.GetComponent<UILabel>().text);
+            // Its reply comes in real time, and these frames run faster: it is taken first.
+            Assert.True(StepUntil(() => Engine.Log.Contains("ALL GOOD")));
 
             Engine.Run(12, 1f);
             Assert.Equal(4, LH.CurrentEnergy);

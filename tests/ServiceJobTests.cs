@@ -180,6 +180,8 @@ namespace Tests
             Assert.Contains("Init(YOUR_ONESIGNAL_APP_ID,YOUR_GOOGLE_PROJECT_NUMBER)", OneSignal.Calls);
             Assert.Contains("requestInterstital(" + AdId() + ")", AdMobAndroid.Calls);
             Assert.Contains(AdMobAndroid.Calls, c => c.StartsWith("createBanner(" + LogHandler.instance.AdBannerId_Android + ","));
+            Assert.True(UnityEngine.Advertisements.Advertisement.isInitialized);
+            Assert.Equal("YOUR_ANDROID_GAME_ID", UnityEngine.Advertisements.Advertisement.gameId);
 
             Tap(GameObject.Find("SettingsButton"));
             var names = Prime31.FlurryAnalytics.Logged.Select(c => c.ToString()).ToList();
@@ -252,36 +254,30 @@ namespace Tests
         }
 
         [Fact]
-        public void J6ServerTimeIsCheckedAndATamperedSignatureFails()
+        public void J6TheClockTakesTheServersTimeAndATamperedSignatureLeavesTheDevices()
         {
-            GameStart.Register();
-            int got = 0, failed = 0;
-            ServerTime.ServerTimeHandler ok = t => got = t;
+            int failed = 0;
             ServerTime.ServerTimeFailHandler fail = () => failed++;
             Func<int> clock = GameServer.UnixTime;
-            ServerTime.onGetTimeFromServer += ok;
             ServerTime.onFailGetTimeFromServer += fail;
             try
             {
+                // The menu's ServerTime asks at once; LogHandler's clock takes the signed answer.
                 GameServer.UnixTime = () => 1700000000;
-                new GameObject("ServerTime").AddComponent<ServerTime>();
-                Assert.True(StepUntil(() => got != 0));
-                Assert.Equal(1700000000, got);
-                Assert.Equal(0, failed);
+                OpenMenu();
+                Assert.True(StepUntil(() => Math.Abs(LogHandler.instance.CurrentTime - 1700000000) < 60));
 
-                // One byte of the signature changed on the way.
-                got = 0;
+                // Back from the background, one byte of the signature changed on the way: the device's clock stays.
                 using (new Tamper(null, bytes => { bytes[^1] ^= 1; return bytes; }))
                 {
                     Engine.Pause(false);
                     Assert.True(StepUntil(() => failed == 1));
                 }
-                Assert.Equal(0, got);
+                Assert.True(Math.Abs(LogHandler.instance.CurrentTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) < 60);
             }
             finally
             {
                 GameServer.UnixTime = clock;
-                ServerTime.onGetTimeFromServer -= ok;
                 ServerTime.onFailGetTimeFromServer -= fail;
             }
         }

@@ -29,7 +29,7 @@ namespace Prime31
             => Logged.Add(new Call { Method = "logEvent", Name = eventName, IsTimed = isTimed });
 
         public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed = false)
-            => Logged.Add(new Call { Method = "logEvent", Name = eventName, Parameters = parameters, IsTimed = isTimed });
+            => Logged.Add(new Call { Method = "logEvent", Name = eventName, Parameters = new Dictionary<string, string>(parameters), IsTimed = isTimed });
 
         public static void endTimedEvent(string eventName)
             => Logged.Add(new Call { Method = "endTimedEvent", Name = eventName });

@@ -93,7 +93,9 @@ public static partial class GameServer
             TcpClient c;
             try { c = l.AcceptTcpClient(); }
             catch (Exception) { return; }
-            ThreadPool.QueueUserWorkItem(_ => Serve(c));
+            // A thread of its own: Serve blocks on reads, and on the thread pool it would starve the
+            // client's HttpClient, whose sending runs there, so the request would never come.
+            new Thread(() => Serve(c)) { IsBackground = true }.Start();
         }
     }
 
