@@ -65,17 +65,17 @@ public static class MenuScene
 		m.EnergyTimer.gameObject.AddComponent<UILabel>();
 		m.EnergyTimer.transform.parent.gameObject.SetActive(false);
 		Button(main, "EnergyButton", m, "OnOpenEnergyPopup");
-		m.BuyEnergyPopup = Wiring.Child(root, "BuyEnergyPopup");
+		m.BuyEnergyPopup = Popup(root, "BuyEnergyPopup");
 		Button(m.BuyEnergyPopup, "BuyOneEnergyButton", m, "OnBuyOneEnergy");
 		Button(m.BuyEnergyPopup, "BuyAllEnergyButton", m, "OnBuyAllEnergy");
 		Button(m.BuyEnergyPopup, "CancelBuyEnergyButton", m, "OnCancelBuyEnergy");
-		m.BuyCharPopup = Wiring.Child(root, "BuyCharPopup");
+		m.BuyCharPopup = Popup(root, "BuyCharPopup");
 		Button(m.BuyCharPopup, "BuyCharAcceptButton", m, "OnBuyCharAccepted");
 		Button(m.BuyCharPopup, "BuyCharCancelButton", m, "OnBuyCharCanceled");
-		m.BuyCharNoMoneyPopup = Wiring.Child(root, "BuyCharNoMoneyPopup");
+		m.BuyCharNoMoneyPopup = Popup(root, "BuyCharNoMoneyPopup");
 		Button(m.BuyCharNoMoneyPopup, "BuyCharNoMoneyCloseButton", m, "OnBuyCharNoMoneyClose");
 		Button(m.BuyCharNoMoneyPopup, "BuyCharBuyMoneyButton", m, "OnBuyCharBuyMoney");
-		m.ARForbiddenPopup = Wiring.Child(root, "ARForbiddenPopup");
+		m.ARForbiddenPopup = Popup(root, "ARForbiddenPopup");
 		Button(m.ARForbiddenPopup, "ARForbiddenCloseButton", m, "OnARForbiddenClose");
 		RankContainerScript rank = Wiring.Add<RankContainerScript>(main, "RankContainer");
 		rank.RankInfoLabel = Wiring.Add<UILabel>(rank.gameObject, "RankInfo");
@@ -121,7 +121,7 @@ public static class MenuScene
 		GameObject global = Box(m.GlobalLevelsPanel), levels = Box(m.LevelPanel);
 		LevelPanelScript levelPanel = levels.AddComponent<LevelPanelScript>();
 		Button(levels, "InfBonesButton", levelPanel, "OnInfBonesPressed");
-		levelPanel.InfBonesPopup = Wiring.Child(levels, "InfBonesPopup");
+		levelPanel.InfBonesPopup = Popup(levels, "InfBonesPopup");
 		Button(levelPanel.InfBonesPopup, "InfBonesCloseButton", levelPanel, "OnInfBonesPopupClose");
 		Button(global, "GlobalLevelsCloseButton", m, "OnGlobalLevelsClose");
 		Button(levels, "LevelSegmentCloseButton", m, "OnLevelSegmentClose");
@@ -157,9 +157,7 @@ public static class MenuScene
 		Wiring.FillAll(root);
 		foreach (UITweener t in root.GetComponentsInChildren<UITweener>(true)) t.enabled = false;
 		foreach (RepairButtonScript r in root.GetComponentsInChildren<RepairButtonScript>(true)) r.Deactivate();
-		Hide(m.RepairPopup, m.NewSegmentPopup, m.EndGamePopup, m.LockedSegmentPopup, m.BuyEnergyPopup, m.BuyCharPopup,
-			m.BuyCharNoMoneyPopup, m.ARForbiddenPopup, m.SoonLabel, repair.Lightning, m.PromoPopup.SendPopup, m.PromoPopup.ErrorPopup,
-			m.PromoPopup.SuccessPopup, levelPanel.InfBonesPopup, ach.InfoPopup);
+		Hide(m.RepairPopup, m.NewSegmentPopup, m.EndGamePopup, m.LockedSegmentPopup, m.SoonLabel, repair.Lightning, ach.InfoPopup);
 	}
 
 	static MovePanelScript Panel(GameObject parent, string name)
@@ -305,13 +303,13 @@ public static class MenuScene
 	static PromoPopupScript Promo(GameObject parent)
 	{
 		PromoPopupScript promo = Wiring.Add<PromoPopupScript>(parent, "PromoPopup");
-		promo.SendPopup = Wiring.Child(promo.gameObject, "SendPopup");
+		promo.SendPopup = Popup(promo.gameObject, "SendPopup");
 		promo.InputLabel = Wiring.Add<UILabel>(promo.SendPopup, "InputLabel");
 		Button(promo.SendPopup, "SendButton", promo, "OnSendPressed");
 		Button(promo.SendPopup, "PromoBackButton", promo, "OnBackPressed");
-		promo.ErrorPopup = Wiring.Child(promo.gameObject, "ErrorPopup");
+		promo.ErrorPopup = Popup(promo.gameObject, "ErrorPopup");
 		Button(promo.ErrorPopup, "ErrorOkayButton", promo, "OnErrorOkayPressed");
-		promo.SuccessPopup = Wiring.Child(promo.gameObject, "SuccessPopup");
+		promo.SuccessPopup = Popup(promo.gameObject, "SuccessPopup");
 		Button(promo.SuccessPopup, "SuccessOkayButton", promo, "OnSuccessOkayPressed");
 		return promo;
 	}
