@@ -100,6 +100,8 @@ public static class GameScene
 		h.ForwardButton = Control(h.GameContainer, "Forward");
 		h.BackButton = Control(h.GameContainer, "Back");
 		h.StopButton = Control(Child(h.GameContainer, "StopContainer"), "Stop");
+		h.StopButton.GetComponent<UISprite>().spriteName = "stop";
+		h.StopButton.gameObject.AddComponent<StopButtonScript>();
 		h.LeftJoystick = Joystick(h.GameContainer, "LeftJoystick", true);
 		h.RightJoystick = Joystick(h.GameContainer, "RightJoystick", false);
 		h.CameraSlider = Add<CameraSliderScript>(h.GameContainer, "CameraSlider");

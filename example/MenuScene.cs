@@ -33,6 +33,12 @@ public static class MenuScene
 		m.CharacterContainer = Wiring.Child(main, "CharacterContainer");
 		m.NewGameContainer.SetActive(false);
 		m.CharacterContainer.SetActive(false);
+		// The title: its start button plays the logo's tween, which opens the main menu when it ends.
+		m.LogoTween = Wiring.Add<TweenPosition>(main, "Logo");
+		m.LogoTween.to = new Vector3(0f, Screen.height, 0f);
+		m.LogoTween.onFinished.Add(new EventDelegate(m, "OnMenuOpen"));
+		Button(m.LogoTween.gameObject, "TitleStartButton", m, "OnStartButtonPressed");
+		m.MainMenuContainer.SetActive(false);
 		Button(m.MainMenuContainer, "StartButton", m, "OnGameStart");
 		Button(m.MainMenuContainer, "SettingsButton", m, "OnSettingsOpen");
 		Button(m.MainMenuContainer, "ShopButton", m, "OnShopOpen");
@@ -53,6 +59,10 @@ public static class MenuScene
 		title.gameObject.AddComponent<UILabel>();
 		title.InternationalText = "Play";
 		title.RussianText = "Играть";
+		SpriteLanguageScript titleSprite = Wiring.Add<SpriteLanguageScript>(m.MainMenuContainer, "TitleSprite");
+		titleSprite.gameObject.AddComponent<UISprite>();
+		titleSprite.InternationalSpriteName = "title_eng";
+		titleSprite.RussianSpriteName = "title_rus";
 
 		// Bank labels and the energy bar with its timer group.
 		m.BankBonesLabel = Wiring.Add<UILabel>(main, "BankBones");
@@ -76,6 +86,9 @@ public static class MenuScene
 		Button(m.BuyCharNoMoneyPopup, "BuyCharNoMoneyCloseButton", m, "OnBuyCharNoMoneyClose");
 		Button(m.BuyCharNoMoneyPopup, "BuyCharBuyMoneyButton", m, "OnBuyCharBuyMoney");
 		m.ARForbiddenPopup = Popup(root, "ARForbiddenPopup");
+		UISprite band = Wiring.Add<UISprite>(m.ARForbiddenPopup, "TitleBand");
+		band.spriteName = "band_forbidden";
+		band.gameObject.AddComponent<BandTitleScript>();
 		Button(m.ARForbiddenPopup, "ARForbiddenCloseButton", m, "OnARForbiddenClose");
 		RankContainerScript rank = Wiring.Add<RankContainerScript>(main, "RankContainer");
 		rank.RankInfoLabel = Wiring.Add<UILabel>(rank.gameObject, "RankInfo");
@@ -137,6 +150,9 @@ public static class MenuScene
 			m.LevelsSegments[s] = Segment(levels, s, s == 0 ? 0 : stages[s - 1], stages[s] - 1);
 			m.LevelIconsContainers[s] = Wiring.Child(m.LevelsSegments[s].gameObject, "LevelIcons");
 		}
+		m.NewSegmentPopup = ClosablePopup(global, "NewSegmentPopup");
+		m.EndGamePopup = ClosablePopup(global, "EndGamePopup");
+		m.LockedSegmentPopup = ClosablePopup(global, "LockedSegmentPopup");
 		RepairPopupScript repair = Wiring.Add<RepairPopupScript>(levels, "RepairPopup");
 		m.RepairPopup = repair.gameObject;
 		repair.FixButton = Button(repair.gameObject, "FixButton", repair, "OnFixPressed");
@@ -157,7 +173,7 @@ public static class MenuScene
 		Wiring.FillAll(root);
 		foreach (UITweener t in root.GetComponentsInChildren<UITweener>(true)) t.enabled = false;
 		foreach (RepairButtonScript r in root.GetComponentsInChildren<RepairButtonScript>(true)) r.Deactivate();
-		Hide(m.RepairPopup, m.NewSegmentPopup, m.EndGamePopup, m.LockedSegmentPopup, m.SoonLabel, repair.Lightning, ach.InfoPopup);
+		Hide(m.RepairPopup, m.SoonLabel, repair.Lightning, ach.InfoPopup);
 	}
 
 	static MovePanelScript Panel(GameObject parent, string name)
@@ -260,6 +276,14 @@ public static class MenuScene
 		return go;
 	}
 
+	/// <summary>A hidden popup that its own ClosePopupScript closes from its close button.</summary>
+	static GameObject ClosablePopup(GameObject parent, string name)
+	{
+		GameObject go = Popup(parent, name);
+		Button(go, name + "CloseButton", go.AddComponent<ClosePopupScript>(), "OnClose");
+		return go;
+	}
+
 	/// <summary>
 	/// The currency shop, in the menu and in the level scenes: its tabs, three rows for bones and
 	/// three for coins, and its popups with their buttons.
@@ -324,7 +348,8 @@ public static class MenuScene
 		GameObject box = Box(panel);
 		ShopHandler shop = Wiring.Add<ShopHandler>(box, "BonusShop");
 		Catalogue(shop.ShopBonesIds, "Bones");
-		Button(menu, "BonusShopButton", panel, "Appear").GetComponent<UIButton>().onClick.Add(new EventDelegate(shop, "InitShop"));
+		// The panel is filled on its first opening only.
+		EventDelegate.Add(Button(menu, "BonusShopButton", panel, "Appear").GetComponent<UIButton>().onClick, new EventDelegate(shop, "InitShop"), true);
 		Button(box, "BonusShopCloseButton", panel, "Disappear");
 		Button(box, "NextSectionButton", shop, "OnNextSectionPressed");
 		Button(box, "PreviousSectionButton", shop, "OnPreviousSectionPressed");
@@ -344,7 +369,17 @@ public static class MenuScene
 		shop.UpgradesSection = Wiring.Add<UIGrid>(view, "UPGRADES").gameObject;
 		shop.BonesSection = Wiring.Add<UIGrid>(view, "BONES").gameObject;
 		shop.ShopSections = new[] { shop.ItemsSection, shop.UpgradesSection, shop.BonesSection };
-		for (int i = 0; i < 3; i++) Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i).Type = (ShopBonesType)i;
+		string[] names = { "Handful of bones", "Bag of bones", "Vault of bones" }, ruNames = { "Горсть костей", "Мешок костей", "Хранилище костей" };
+		for (int i = 0; i < 3; i++)
+		{
+			ShopBonesScript bones = Wiring.Add<ShopBonesScript>(shop.BonesSection, "Bones" + i);
+			bones.Type = (ShopBonesType)i;
+			bones.Name = names[i];
+			bones.RuName = ruNames[i];
+			bones.Description = (5000 << i) + " bones";
+			bones.RuDescription = (5000 << i) + " костей";
+			bones.Price = Unibiller.GetPurchasableItemById(shop.ShopBonesIds[i]).localizedPriceString;
+		}
 		Hide(shop.UpgradesSection, shop.BonesSection);
 		shop.BonesLabels = new[] { Wiring.Add<UILabel>(box, "BonesLabel") };
 		shop.AchievementNotificator = Wiring.Add<AchievementNotificationScript>(box, "AchievementNotification");

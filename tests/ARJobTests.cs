@@ -33,6 +33,8 @@ namespace Tests
             GameStart.Load("MenuScene");
             Engine.Run(3);
             MenuHandler menu = MenuHandler.instance;
+            Tap(Find("TitleStartButton"));
+            Run(1.1f);
             Tap(Find("StartButton"));
             Tap(menu.ARPlayButton);
             Tap(menu.PlayButton);

@@ -203,6 +203,8 @@ namespace Tests
             Assert.NotEqual(Quaternion.identity, turned);
             Run(0.5f);
             Assert.NotEqual(turned, GH.LevelGridController.Pivot.localRotation);
+            // A new player's rank turns it slowly: at most 0.1 degrees a frame on each axis.
+            Assert.True(Quaternion.Angle(turned, GH.LevelGridController.Pivot.localRotation) < 15 * 3 * 0.1f);
         }
 
         [Fact]

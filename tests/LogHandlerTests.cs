@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class LogHandlerTests : GameTest
+    public class LogHandlerTests : MenuTest
     {
         [Fact]
         public void NewPlayerStartsWithFullEnergyAndFirstLevelOpen()
@@ -121,20 +121,12 @@ namespace Tests
         [Fact]
         public void LanguageSwitchReachesLabelsAndIsSaved()
         {
-            GameObject labelGO = new GameObject("Label");
-            UILabel label = labelGO.AddComponent<UILabel>();
-            LabelLanguageScript lang = labelGO.AddComponent<LabelLanguageScript>();
-            lang.InternationalText = "Play";
-            lang.RussianText = "Играть";
-
-            SettingsPanelScript settings = new GameObject("Settings").AddComponent<SettingsPanelScript>();
-            settings.EngButton = new GameObject("Eng").AddComponent<UISprite>();
-            settings.RusButton = new GameObject("Rus").AddComponent<UISprite>();
-
-            Engine.Step(0.1f);
+            OpenMenu();
+            UILabel label = Find<UILabel>("Title");
             Assert.Equal("Play", label.text);
 
-            settings.OnRusPressed();
+            Tap(Find("SettingsButton"));
+            Tap(Find("RusButton"));
             Assert.Equal("Играть", label.text);
 
             // Before a scene load every subscriber is dropped.

@@ -122,12 +122,15 @@ namespace Tests
         {
             MenuHandler menu = OpenMenu();
             UILabel title = Find<UILabel>("Title");
+            UISprite titleSprite = Find<UISprite>("TitleSprite");
             Assert.Equal("Play", title.text);
+            Assert.Equal("title_eng", titleSprite.spriteName);
             SettingsPanelScript settings = menu.SettingsPanel.GetComponent<SettingsPanelScript>();
 
             Tap(settings.RusButton);
             Assert.False(LH.LanguageInternationalFlag);
             Assert.Equal("Играть", title.text);
+            Assert.Equal("title_rus", titleSprite.spriteName);
             Assert.Equal("icon_active", settings.RusButton.spriteName);
             Assert.Equal("frame_item_3", settings.EngButton.spriteName);
             Assert.Equal(0, PlayerPrefs.GetInt("LanguageInternationalFlag", 1));
@@ -137,6 +140,7 @@ namespace Tests
 
             Tap(settings.EngButton);
             Assert.Equal("Play", title.text);
+            Assert.Equal("title_eng", titleSprite.spriteName);
             Assert.True(LH.LanguageInternationalFlag);
             NoErrors();
         }
@@ -144,10 +148,10 @@ namespace Tests
         [Fact]
         public void J10_MainMenuOpensAndAReturnFromAGameOpensTheLevelMap()
         {
-            MenuHandler menu = OpenMenu();
-            Assert.True(menu.MainMenuContainer.activeInHierarchy);
-            menu.OnStartButtonPressed();
-            Assert.True(menu.LogoTween.enabled);
+            // The title shows first; its start button's logo tween opens the main menu.
+            MenuHandler menu = OpenTitle();
+            Assert.False(menu.MainMenuContainer.activeInHierarchy);
+            PastTitle();
             Tap(Find("StartButton"));
             Active(menu.NewGameContainer); Inactive(menu.MainMenuContainer);
             Tap(Find("NewGameBackButton"));
@@ -187,9 +191,7 @@ namespace Tests
             Active(menu.CharacterContainer, menu.CharDogs[0]); Inactive(menu.NewGameContainer);
 
             Rate(3, 2, 1, 1);
-            GameStart.Load("MenuScene");
-            Engine.Run(3);
-            menu = Menu;
+            menu = OpenMenu();
             Tap(Find("StartButton"));
             Tap(menu.ARPlayButton);
             Assert.True(LH.IsARGameMode);
@@ -283,6 +285,8 @@ namespace Tests
             Assert.Equal(0, menu.LevelsSegments[0].LevelContainer.GetComponentsInChildren<MeshRenderer>().Length);
             Tap(menu.LevelsSegmentButtons[1].LockedButton);
             Assert.True(menu.LockedSegmentPopup.activeSelf);
+            Tap(Find("LockedSegmentPopupCloseButton"));
+            Assert.False(menu.LockedSegmentPopup.activeSelf);
             Tap(Find("GlobalLevelsCloseButton"));
             Showing(menu.MainMenuPanel);
 
@@ -434,6 +438,8 @@ namespace Tests
             Assert.True(menu.NewSegmentPopup.activeSelf);
             Showing(menu.GlobalLevelsPanel);
             Assert.True(menu.LevelsSegmentButtons[1].PlayButton.activeSelf);
+            Tap(Find("NewSegmentPopupCloseButton"));
+            Assert.False(menu.NewSegmentPopup.activeSelf);
             NoErrors();
         }
 

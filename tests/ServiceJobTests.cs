@@ -13,24 +13,13 @@ using FB = Facebook.FB;
 
 namespace Tests
 {
-    public class ServiceJobTests : GameTest
+    public class ServiceJobTests : MenuTest
     {
         static string BagOfCoins => Unibiller.AllPurchasableItems[1].Id;
         static string VaultOfCoins => Unibiller.AllPurchasableItems[2].Id;
 
-        static MenuHandler OpenMenu()
-        {
-            GameStart.Register();
-            GameStart.Load("MenuScene");
-            Engine.Step();
-            Assert.Equal("MenuScene", Engine.LoadedScene);
-            return MenuHandler.instance;
-        }
-
         /// <summary>Runs frames for a while, for checks that something does NOT happen.</summary>
         static void StepFor(int frames = 40) => StepUntil(() => false, frames);
-
-        static void Tap(GameObject go) => Assert.True(UICamera.Tap(go));
 
         [Fact]
         public void J20PromoCodeKnownShowsSuccessOtherShowsError()
@@ -70,13 +59,14 @@ namespace Tests
         {
             MenuHandler menu = OpenMenu();
             PromoPopupScript promo = menu.SettingsPanel.GetComponent<SettingsPanelScript>().PromoPopup;
-            promo.SendPopup.SetActive(true);
+            Tap(GameObject.Find("SettingsButton"));
+            Tap(GameObject.Find("PromoButton"));
             // Another grant put in the signed answer: the signature no longer matches and nothing is shown.
             string forged = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"bones\":100000}"));
             using (new Tamper(body => System.Text.RegularExpressions.Regex.Replace(body, "\"value\":\"[^\"]*\"", "\"value\":\"" + forged + "\"")))
             {
                 promo.InputLabel.text = "SPACE100";
-                promo.OnSendPressed();
+                Tap(GameObject.Find("SendButton"));
                 Assert.True(StepUntil(() => Engine.Log.Any(l => l.Contains(forged))));
                 StepFor(10);
             }
@@ -106,7 +96,7 @@ namespace Tests
             Assert.Equal(coins + 300, LogHandler.instance.BankCoins);
             Assert.True(LogHandler.instance.AdsOffFlag);
             Assert.Equal(1, PlayerPrefs.GetInt("AdsOffFlag"));
-            shop.OnAcceptCoinsClose();
+            Tap(GameObject.Find("AcceptCoinsCloseButton"));
             Assert.False(shop.AcceptCoinsPopup.activeSelf);
         }
 
@@ -165,6 +155,14 @@ namespace Tests
             lh.CurrentRank = 2;
             shop.UpdateShop();
             Assert.False(locked.Locker.activeSelf);
+
+            // Opened again, the shop keeps its rows; the bones packs show their names and store prices.
+            int rows = shop.ItemsSection.transform.childCount;
+            Tap(GameObject.Find("BonusShopCloseButton"));
+            Tap(GameObject.Find("BonusShopButton"));
+            Assert.Equal(rows, shop.ItemsSection.transform.childCount);
+            ShopBonesScript bag = shop.BonesSection.GetComponentsInChildren<ShopBonesScript>(true)[1];
+            Assert.Equal(("Bag of bones", "10000 bones", "283.00 RUB"), (bag.NameLabel.text, bag.DescriptionLabel.text, bag.PriceLabel.text));
             Assert.Empty(Engine.Exceptions);
         }
 

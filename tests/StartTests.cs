@@ -12,13 +12,28 @@ namespace Tests
         protected static MenuHandler Menu => MenuHandler.instance;
 
         /// <summary>Loads MenuScene through the start and runs a few frames (the database opens on the first).</summary>
-        protected static MenuHandler OpenMenu(int frames = 3)
+        protected static MenuHandler OpenTitle(int frames = 3)
         {
             GameStart.Register();
             GameStart.Load("MenuScene");
             Engine.Run(frames);
             NoErrors();
             return MenuHandler.instance;
+        }
+
+        /// <summary>The title's start button, then frames until the logo's tween has opened the main menu and its scripts started.</summary>
+        protected static MenuHandler PastTitle()
+        {
+            Tap(Find("TitleStartButton"));
+            Assert.True(StepUntil(() => Menu.MainMenuContainer.activeSelf, 60));
+            Engine.Step();
+            return Menu;
+        }
+
+        protected static MenuHandler OpenMenu(int frames = 3)
+        {
+            OpenTitle(frames);
+            return PastTitle();
         }
 
         /// <summary>A saved value as a returning player has it (read by LogHandler at start).</summary>
