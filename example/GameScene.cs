@@ -56,13 +56,13 @@ public static class GameScene
 
 		GameObject ui = new GameObject("UI Root");
 		ui.AddComponent<UIPanel>();
-		MovePanelScript gamePanel = Panel(ui, "GamePanel");
-		GameObject hud = Inside(gamePanel);
-		MovePanelScript pausePanel = Panel(ui, "PausePanel");
-		MovePanelScript loadingPanel = Panel(ui, "LoadingPanel");
-		MovePanelScript currencyPanel = Panel(ui, "CurrencyShopPanel");
-		CurrencyShopHandler currencyShop = MenuScene.CurrencyShop(Inside(currencyPanel));
-		BackButtonScript currencyBack = Add<BackButtonScript>(Inside(currencyPanel), "Back");
+		MovePanelScript gamePanel = MenuScene.Panel(ui, "GamePanel");
+		GameObject hud = MenuScene.Box(gamePanel);
+		MovePanelScript pausePanel = MenuScene.Panel(ui, "PausePanel");
+		MovePanelScript loadingPanel = MenuScene.Panel(ui, "LoadingPanel");
+		MovePanelScript currencyPanel = MenuScene.Panel(ui, "CurrencyShopPanel");
+		CurrencyShopHandler currencyShop = MenuScene.CurrencyShop(MenuScene.Box(currencyPanel));
+		BackButtonScript currencyBack = Add<BackButtonScript>(MenuScene.Box(currencyPanel), "Back");
 		currencyBack.gameObject.AddComponent<BoxCollider>();
 		// Bank labels keep the currency shop's change events subscribed.
 		Add<UILabel>(hud, "BankBones").gameObject.AddComponent<BankBonesLabelScript>();
@@ -114,7 +114,7 @@ public static class GameScene
 		h.GameInterface = Interface(hud, h, set);
 
 		// Pause menu.
-		GameObject pause = Inside(pausePanel);
+		GameObject pause = MenuScene.Box(pausePanel);
 		Button(pause, "Continue", h, "OnContinueGameButtonPressed");
 		Button(pause, "Restart", h, "OnResetButtonPressed");
 		Button(pause, "Replay", h, "OnReplayPressed");
@@ -191,20 +191,6 @@ public static class GameScene
 		b.tag = "Border";
 		b.transform.localPosition = pos;
 		b.AddComponent<BoxCollider>().size = size;
-	}
-
-	/// <summary>A panel that MovePanelScript slides: its first child is the anchored container.</summary>
-	static MovePanelScript Panel(GameObject parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<UIPanel>();
-		Add<UIWidget>(go, "Container");
-		return go.AddComponent<MovePanelScript>();
-	}
-
-	static GameObject Inside(Component panel)
-	{
-		return panel.transform.GetChild(0).gameObject;
 	}
 
 	/// <summary>A tappable button whose click calls target.method, as a scene's UIButton would.</summary>
@@ -309,13 +295,13 @@ public static class GameScene
 
 	static SettingsPanelScript Settings(GameObject ui)
 	{
-		MovePanelScript panel = Panel(ui, "SettingsPanel");
+		MovePanelScript panel = MenuScene.Panel(ui, "SettingsPanel");
 		SettingsPanelScript s = panel.gameObject.AddComponent<SettingsPanelScript>();
-		s.RusButton = Add<UISprite>(Inside(panel), "Rus");
+		s.RusButton = Add<UISprite>(MenuScene.Box(panel), "Rus");
 		s.RusButton.gameObject.AddComponent<UIEventTrigger>();
-		s.EngButton = Add<UISprite>(Inside(panel), "Eng");
+		s.EngButton = Add<UISprite>(MenuScene.Box(panel), "Eng");
 		s.EngButton.gameObject.AddComponent<UIEventTrigger>();
-		Button(Inside(panel), "Close", s, "OnClose");
+		Button(MenuScene.Box(panel), "Close", s, "OnClose");
 		return s;
 	}
 
@@ -328,8 +314,8 @@ public static class GameScene
 
 	static StartShopHandler StartShop(GameObject ui, GamePrefabs.Set set, MovePanelScript currencyPanel, CurrencyShopHandler currencyShop, BackButtonScript currencyBack)
 	{
-		MovePanelScript panel = Panel(ui, "StartShop");
-		GameObject inside = Inside(panel);
+		MovePanelScript panel = MenuScene.Panel(ui, "StartShop");
+		GameObject inside = MenuScene.Box(panel);
 		StartShopHandler s = panel.gameObject.AddComponent<StartShopHandler>();
 		s.CurrencyShopPanel = currencyPanel;
 		s.CurrencyShopHandler = currencyShop;
@@ -383,9 +369,9 @@ public static class GameScene
 
 	static CountdownPanelScript Countdown(GameObject ui)
 	{
-		MovePanelScript panel = Panel(ui, "CountdownPanel");
+		MovePanelScript panel = MenuScene.Panel(ui, "CountdownPanel");
 		CountdownPanelScript c = panel.gameObject.AddComponent<CountdownPanelScript>();
-		c.Label = Add<UILabel>(Inside(panel), "Number");
+		c.Label = Add<UILabel>(MenuScene.Box(panel), "Number");
 		Tween<TweenAlpha>(c.Label.gameObject, 1f).onFinished.Add(new EventDelegate(c, "OnNumberFinished"));
 		return c;
 	}

@@ -176,7 +176,7 @@ public static class MenuScene
 		Hide(m.RepairPopup, m.SoonLabel, repair.Lightning, ach.InfoPopup);
 	}
 
-	static MovePanelScript Panel(GameObject parent, string name)
+	internal static MovePanelScript Panel(GameObject parent, string name)
 	{
 		GameObject go = Wiring.Child(parent, name);
 		go.AddComponent<UIPanel>();
@@ -185,7 +185,7 @@ public static class MenuScene
 		return go.AddComponent<MovePanelScript>();
 	}
 
-	static GameObject Box(MovePanelScript panel)
+	internal static GameObject Box(MovePanelScript panel)
 	{
 		return panel.transform.GetChild(0).gameObject;
 	}

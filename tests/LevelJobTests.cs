@@ -61,7 +61,11 @@ namespace Tests
             if (level > 2) LH.LevelRatings[level] = 1;
             Open(level, character);
             CloseHint();
-            if (level > 2) Tap(GH.StartShopHandler.StartButton);
+            if (level > 2)
+            {
+                Assert.True(Shown(GH.StartShopHandler.GetComponent<MovePanelScript>()));
+                Tap(GH.StartShopHandler.StartButton);
+            }
             Run(1.2f);
             Assert.True(GH.GameStarted);
         }
@@ -443,14 +447,20 @@ namespace Tests
             BoneScript first = Bones[0];
             FlyTo(first.transform.position, () => first == null);
             Assert.Equal(1, GH.Scores[0]);
+            // The pause panel slides in over the game panel, whose controls are hidden.
+            Assert.True(Shown(GH.GamePanel));
+            Assert.False(Shown(GH.PausePanel));
             Tap(GH.ResetButton);
             Assert.True(GH.GamePaused);
+            Assert.True(Shown(GH.PausePanel));
+            Assert.True(Shown(GH.GamePanel));
             Assert.False(GH.GameContainer.activeSelf);
             float fuel = Fuel;
             Run(1f);
             Assert.Equal(fuel, Fuel);
             Tap(Button(GH.PausePanel, "Container/Continue"));
             Assert.False(GH.GamePaused);
+            Assert.False(Shown(GH.PausePanel));
             Tap(GH.ResetButton);
             Tap(Button(GH.PausePanel, "Container/Restart"));
             Run(0.5f);

@@ -55,10 +55,6 @@ namespace Tests
 
         protected static T Find<T>(string name) where T : Component => Find(name).GetComponent<T>();
 
-        /// <summary>A panel shows once MovePanelScript.Appear has brought its container on screen.</summary>
-        protected static bool Shown(MovePanelScript panel) =>
-            panel.transform.GetChild(0).GetComponent<UIWidget>().leftAnchor.absolute == 0;
-
         /// <summary>Exactly these of the menu's panels show.</summary>
         protected static void Showing(params MovePanelScript[] shown)
         {

@@ -30,6 +30,10 @@ namespace Tests
             return done();
         }
 
+        /// <summary>A panel shows once MovePanelScript.Appear has brought its container on screen.</summary>
+        protected static bool Shown(MovePanelScript panel) =>
+            panel.transform.GetChild(0).GetComponent<UIWidget>().leftAnchor.absolute == 0;
+
         public virtual void Dispose()
         {
             Engine.Reset();
