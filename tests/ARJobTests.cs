@@ -8,10 +8,9 @@ using Xunit;
 
 namespace Tests
 {
-    public class ARJobTests : GameTest
+    public class ARJobTests : MenuTest
     {
         static GameHandler GH => GameHandler.Instance;
-        static LogHandler LH => LogHandler.instance;
 
         public override void Dispose()
         {
@@ -20,21 +19,17 @@ namespace Tests
             Assert.True(thrown.Length == 0, thrown);
         }
 
-        static GameObject Find(string name) => Engine.Objects.First(g => g.name == name);
-        static void Tap(GameObject go) => Assert.True(UICamera.Tap(go, Vector2.zero), go.name);
+        // Level objects are found under any root, and tapped at the screen's corner.
+        static new GameObject Find(string name) => Engine.Objects.First(g => g.name == name);
+        static new void Tap(GameObject go) => Assert.True(UICamera.Tap(go, Vector2.zero), go.name);
         static void Run(float seconds) => Engine.Run((int)Math.Round(seconds * 30));
 
         /// <summary>The menu's way into AR: four rated levels, AR mode, the level map, level 4.</summary>
         static TargetHandlerScript OpenARLevel()
         {
-            GameStart.Register();
             for (int i = 0; i < 4; i++) LH.LevelRatings[i] = 3;
             LH.LevelRatings[4] = 0;
-            GameStart.Load("MenuScene");
-            Engine.Run(3);
-            MenuHandler menu = MenuHandler.instance;
-            Tap(Find("TitleStartButton"));
-            Run(1.1f);
+            MenuHandler menu = OpenMenu();
             Tap(Find("StartButton"));
             Tap(menu.ARPlayButton);
             Tap(menu.PlayButton);
