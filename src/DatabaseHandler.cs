@@ -355,8 +355,8 @@ public class DatabaseHandler:MonoBehaviour
         connectionString = Path.Combine (Application.persistentDataPath, _fileName);
 
         // Busy-waits until the bundled file is read, so the main thread blocks for the whole copy.
-        // The path uses the Android jar layout.
-        WWW loadDB = new WWW("jar:file://"+Application.dataPath + "!/assets/" + _fileName);while(!loadDB.isDone){}
+        // The streaming assets path is a jar URL on Android and a plain folder elsewhere.
+        WWW loadDB = new WWW((Application.platform == RuntimePlatform.Android ? "" : "file://") + Application.streamingAssetsPath + "/" + _fileName);while(!loadDB.isDone){}
         // Overwrites the stored copy on every launch, so edits made through the editor methods do
         // not outlive a restart.
         File.WriteAllBytes (_filePath, loadDB.bytes);
@@ -601,6 +601,8 @@ public class DatabaseHandler:MonoBehaviour
     /// </summary>
     private void DropConnection ()
     {
+        if (_connection != null)
+            _connection.Close ();
         _connection = null;
         File.Delete (_filePath);
     }

@@ -44,6 +44,8 @@ public class ServerTime : MonoBehaviour
 		yield return www;
 		if (www.error != null) {
 			Debug.LogError ("www error " + www.error);
+			if(onFailGetTimeFromServer != null)
+				onFailGetTimeFromServer();
 			yield break;
 		}
 
@@ -52,7 +54,7 @@ public class ServerTime : MonoBehaviour
 
 		byte[] timeResponse = new byte[4];
 		byte[] extHash = new byte[16];
-		for (int i = 0; i < www.bytes.Length; i++) {
+		for (int i = 0; i < www.bytes.Length && i < 20; i++) {
 			if (i < 4) {
 				timeResponse [i] = www.bytes [i];
 			} else {

@@ -37,6 +37,10 @@ namespace Tests
             UnityEngine.Object.Destroy(DatabaseHandler.Instance.gameObject);
             Engine.Step();
             Assert.False(File.Exists(copy));
+
+            // Off Android the bundled file is read from the streaming assets folder.
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            Assert.Equal(0, OpenDb().GetLevelData(0).Id);
         }
 
         [Fact]

@@ -272,6 +272,19 @@ namespace Tests
                     Assert.True(StepUntil(() => failed == 1));
                 }
                 Assert.True(Math.Abs(LogHandler.instance.CurrentTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) < 60);
+
+                // The server can't be reached at all: that is reported as a failure too.
+                var closed = new TcpListener(IPAddress.Loopback, 0);
+                closed.Start();
+                string server = Engine.ServerAddress;
+                Engine.ServerAddress = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port;
+                closed.Stop();
+                try
+                {
+                    Engine.Pause(false);
+                    Assert.True(StepUntil(() => failed == 2));
+                }
+                finally { Engine.ServerAddress = server; }
             }
             finally
             {

@@ -83,7 +83,7 @@ namespace UnityEngine
             set => persistentPathValue = value;
         }
         public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; } }
-        public static string streamingAssetsPath => "jar:file://" + dataPath + "!/assets";
+        public static string streamingAssetsPath => platform == RuntimePlatform.Android ? "jar:file://" + dataPath + "!/assets" : dataPath;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor { get; set; }
         public static bool isPlaying => true;

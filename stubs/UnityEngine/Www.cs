@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine): WWW and WWWForm — file:// and jar:file:// read at once, http(s) through HttpClient (redirected per Engine.ServerAddress).
+// Stand-in for UnityEngine (the Unity engine): WWW and WWWForm — file:// and (on Android) jar:file:// read at once, http(s) through HttpClient (redirected per Engine.ServerAddress).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,8 +42,10 @@ namespace UnityEngine
             this.url = url;
             if (url.StartsWith("jar:file://"))
             {
+                // Only Android reads inside its package.
                 int bang = url.IndexOf("!/assets/", StringComparison.Ordinal);
-                ReadFile(bang < 0 ? url.Substring(11) : Path.Combine(Application.dataPath, url.Substring(bang + 9)));
+                if (Application.platform != RuntimePlatform.Android) { error = "Couldn't open file " + url; done = true; }
+                else ReadFile(bang < 0 ? url.Substring(11) : Path.Combine(Application.dataPath, url.Substring(bang + 9)));
             }
             else if (url.StartsWith("file://")) ReadFile(Uri.UnescapeDataString(url.Substring(7)));
             else if (url.StartsWith("http://") || url.StartsWith("https://")) _ = Send(postData, headers);
