@@ -11,6 +11,11 @@ public class BankBonesLabelScript : MonoBehaviour {
 		OnChanged();
 	}
 	
+	private void OnDestroy()
+	{
+		CurrencyShopHandler.OnBankBonesChanged -= OnChanged;
+	}
+	
 	private void OnChanged()
 	{
 		_label.text = LogHandler.instance.BankBones.ToString();	

@@ -11,6 +11,11 @@ public class BankCoinsLabelScript : MonoBehaviour {
 		OnChanged();
 	}
 	
+	private void OnDestroy()
+	{
+		CurrencyShopHandler.OnBankCoinsChanged -= OnChanged;
+	}
+	
 	private void OnChanged()
 	{
 		_label.text = LogHandler.instance.BankCoins.ToString();	

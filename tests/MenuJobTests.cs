@@ -174,6 +174,9 @@ namespace Tests
             // The persistent AudioManager came along; the scene made no second one.
             Assert.Single(UnityEngine.Object.FindObjectsOfType<AudioManager>());
             Assert.Equal(MusicClips.Menu, AudioManager.instance.CurrentMusicClipName);
+            // The first menu's bank labels let go of the shop's events with their scene.
+            Assert.Single(CurrencyShopHandler.OnBankCoinsChanged.GetInvocationList());
+            Assert.Single(CurrencyShopHandler.OnBankBonesChanged.GetInvocationList());
         }
 
         [Fact]
