@@ -660,6 +660,7 @@ public class MenuHandler : MonoBehaviour
 		if (LogHandler.instance.UnlockedChars[LogHandler.instance.CurrentCharacterId] > 0)
 		{
 			CharacterPrice.transform.parent.gameObject.SetActive(false);
+			SoonLabel.SetActive(false);
 			BuyButton.SetActive(false); 
 			if (LogHandler.instance.CurrentEnergy > 0)
 			{
@@ -672,11 +673,19 @@ public class MenuHandler : MonoBehaviour
 				RestoreButton.SetActive(true);
 			}
 		}
+		else if (LogHandler.instance.UnlockedChars[LogHandler.instance.CurrentCharacterId] < 0)
+		{
+			CharacterPrice.transform.parent.gameObject.SetActive(false);
+			SoonLabel.SetActive(true);
+			BuyButton.SetActive(false);
+			PlayButton.SetActive(false);
+			RestoreButton.SetActive(false);
+		}
 		else
 		{
 			CharacterPrice.transform.parent.gameObject.SetActive(true);
-			// This path always shows "100", while the arrows show CharPrice.
-			CharacterPrice.text = "100";
+			CharacterPrice.text = LogHandler.instance.CharPrice.ToString();
+			SoonLabel.SetActive(false);
 			BuyButton.SetActive(true);
 			PlayButton.SetActive(false);
 			RestoreButton.SetActive(false);

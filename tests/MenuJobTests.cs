@@ -229,6 +229,9 @@ namespace Tests
 
             Tap(Find("CharacterBackButton"));
             Active(menu.Dogs[0]); Inactive(menu.CharacterContainer);
+            // Coming back to the screen, the current character is still one for later.
+            Tap(Find("NoARPlayButton"));
+            Active(menu.SoonLabel); Inactive(menu.BuyButton, menu.PlayButton, menu.CharacterPrice.transform.parent.gameObject);
             NoErrors();
         }
 
