@@ -110,8 +110,11 @@ public class StartShopItemScript : MonoBehaviour
         else
         {
             Count.color = Color.white;
-            ChooseButtonIcon.spriteName = string.Empty;
-            ChooseButton.GetComponent<UIButtonClickEvent>().Clicked = OnChoose;
+            if (_isChosen == false)
+            {
+                ChooseButtonIcon.spriteName = string.Empty;
+                ChooseButton.GetComponent<UIButtonClickEvent>().Clicked = OnChoose;
+            }
         }
 
         Count.text = c.ToString();

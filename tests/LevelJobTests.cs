@@ -186,6 +186,21 @@ namespace Tests
         }
 
         [Fact]
+        public void J28_BuyingMoreOfAChosenBoosterKeepsItChosen()
+        {
+            LH.BankBones = 200; LH.CurrentBonuses[12] = 1;
+            Open(4);
+            CloseHint();
+            StartShopItemScript life = GH.StartShopHandler.ItemsGrid.GetComponentsInChildren<StartShopItemScript>().Single(r => r.Item.Items[0] == 112);
+            Tap(life.ChooseButton.gameObject);
+            Tap(life.BuyButton.gameObject);
+            Assert.Equal("icon_okay", life.ChooseButtonIcon.spriteName);
+            // Its next tap cancels the choice.
+            Tap(life.ChooseButton.gameObject);
+            Assert.False(GH.StartShopHandler.PassiveItemsIcons[0].OkIcon.activeSelf);
+        }
+
+        [Fact]
         public void J29_ClosingTheHintLaunchesTheFlight()
         {
             Open(1);
