@@ -70,9 +70,10 @@ public class StartShopHandler : MonoBehaviour
         Debug.Log("START SHOP INIT!!");
         CurrencyShopHandler.Init();
         CurrencyBackButton.Activate(OnCurrencyShopClose);
-        // Reset before the scans below, which set it when an item unlocks on this level and the
+        // Reset before the scans below, which set them when an item unlocks on this level and the
         // level has not been rated yet.
         _needToChooseFlag = false;
+        _needToChooseId = -1;
         if (FgOne != null)
         {
             FgOne.SetActive(false);

@@ -201,6 +201,28 @@ namespace Tests
         }
 
         [Fact]
+        public void J28_AReplayAfterTheForcedBoosterStartsWithTheBoostersInStock()
+        {
+            LH.CurrentBonuses[0] = 1;
+            Open(4);
+            CloseHint();
+            StartShopHandler shop = GH.StartShopHandler;
+            Tap(shop.ItemsGrid.GetComponentsInChildren<StartShopItemScript>().Single(r => r.Item.Items[0] == 100).ChooseButton.gameObject);
+            Tap(shop.StartButton);
+            Run(1.2f);
+            WinAfter(0f);
+            ToEndPopup();
+            Tap(Button(GH.EndGamePopup, "Replay"));
+            Assert.True(shop.StartButton.activeSelf);
+            Tap(shop.StartButton);
+            Run(1.2f);
+            // Now rated, nothing is forced: the stock goes in (the magnet and the first pass's gift
+            // shield), and the booster hint does not come back.
+            Assert.Equal(new[] { ShopItemType.MAGNET, ShopItemType.SHIELD }, GH.GameInterface.BonusContainer.GetComponentsInChildren<BoughtBonusScript>().Select(b => b.Item));
+            Assert.False(GH.GameInterface.BonusFg.activeSelf);
+        }
+
+        [Fact]
         public void J29_ClosingTheHintLaunchesTheFlight()
         {
             Open(1);
