@@ -32,7 +32,9 @@ public class CharPlatformScript : MonoBehaviour {
 	
 	public void MoveTo(Vector3 pos)
 	{
+		_initialPos = _transform.localPosition;
 		_moveToPos = pos;
+		_timer = 0f;
 		_moveFlag = true;	
 	}
 	
@@ -46,6 +48,8 @@ public class CharPlatformScript : MonoBehaviour {
 				_timer = 0f;
 				_moveFlag = false;
 				_transform.localPosition = _moveToPos;
+				if(_callback != null)
+					_callback();
 			}
 			else
 			{
