@@ -411,9 +411,9 @@ public class StartShopHandler : MonoBehaviour
 
     private void OnBought(ShopItem si, System.Action<int> callback)
     {
-        // Stays 0 when no level is locked. Example: ratings [3,1,-1] gives 1, the last open level,
-        // logged below as "max open lvl".
-        int maxLockedLevelId = 0;
+        // The last level when no level is locked. Example: ratings [3,1,-1] gives 1, the last open
+        // level, logged below as "max open lvl".
+        int maxLockedLevelId = LogHandler.instance.LevelRatings.Count - 1;
 
         for (int i = 0; i < LogHandler.instance.LevelRatings.Count; i++)
         {
@@ -494,14 +494,21 @@ public class StartShopHandler : MonoBehaviour
     {
         if (si.ShopTypeId == 1)
         {
-            // Always clears the last filled slot, whichever item was cancelled, so the remaining
-            // icons may no longer match the list order.
+            // The icons after the cancelled one move down a slot, so they keep the list order.
+            for (int i = _chosenBoneItems.IndexOf((ShopItemType)si.Items[0]); i < _chosenBoneItems.Count - 1; i++)
+            {
+                PassiveItemsIcons[i].Init(PassiveItemsIcons[i + 1].Icon.spriteName);
+            }
             PassiveItemsIcons[_chosenBoneItems.Count - 1].Deinit(0);
             _chosenBoneItems.Remove((ShopItemType)si.Items[0]);
             UnblockItems(1);
         }
         else if (si.ShopTypeId == 2)
         {
+            for (int i = _chosenCoinItems.IndexOf((ShopItemType)si.Items[0]); i < _chosenCoinItems.Count - 1; i++)
+            {
+                ActiveItemsIcons[i].Init(ActiveItemsIcons[i + 1].Icon.spriteName);
+            }
             ActiveItemsIcons[_chosenCoinItems.Count - 1].Deinit(1);
             _chosenCoinItems.Remove((ShopItemType)si.Items[0]);
             UnblockItems(2);
