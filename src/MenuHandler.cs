@@ -826,7 +826,7 @@ public class MenuHandler : MonoBehaviour
             LogHandler.instance.CurrentEnergy += 1;
             // A single purchase is clamped so energy never exceeds 5, and reaching the clamp stops
             // the timers.
-            if (LogHandler.instance.CurrentEnergy > 5)
+            if (LogHandler.instance.CurrentEnergy >= 5)
             {
                 LogHandler.instance.CurrentEnergy = 5;
                 LogHandler.instance.ChangeEnergyTimersState(false);
