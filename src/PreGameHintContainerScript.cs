@@ -32,6 +32,7 @@ public class PreGameHintContainerScript : MonoBehaviour
 
             GetComponent<TweenAlpha>().ResetToBeginning();
             GetComponent<TweenAlpha>().PlayForward();
+            _isInitialized = true;
         }
     }
 
