@@ -26,10 +26,7 @@ public class BandTitleScript : MonoBehaviour {
 		string nm = GetComponent<UISprite>().spriteName;
 		if(LogHandler.instance.LanguageInternationalFlag)
 		{
-			if(!_intFlag)
-			{
-				GetComponent<UISprite>().spriteName = nm + "_eng";
-			}
+			GetComponent<UISprite>().spriteName = nm + "_eng";
 			UISpriteData sData = GetComponent<UISprite>().GetAtlasSprite();
 			GetComponent<UISprite>().width = sData.width;
 			GetComponent<UISprite>().height = sData.height;

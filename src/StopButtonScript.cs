@@ -35,7 +35,7 @@ public class StopButtonScript : MonoBehaviour {
         string str = _sprite.spriteName;
         
         if(LogHandler.instance.LanguageInternationalFlag) {
-            if(!_intFlag) _sprite.spriteName = str + "_eng";
+            _sprite.spriteName = str + "_eng";
             _intFlag = true;
         }
     }
