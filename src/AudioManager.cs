@@ -247,7 +247,7 @@ public class AudioManager : MonoBehaviour {
 			break;
 		}
 
-		// This source is muted here but never unmuted in the code shown.
+		// SwitchSoundState unmutes it again when sound is switched back on.
 		if(!_soundIsON)
 		{
 			_playerAudioSource.mute = true;
@@ -371,8 +371,12 @@ public class AudioManager : MonoBehaviour {
 	{
 		_soundIsON = state;
 
-		// Applies only to the per-effect sources. The voice, border and warning sources read
-		// _soundIsON when they next start.
+		// The voice, border and warning sources follow at once, so a looping warning falls silent
+		// too and a source muted while sound was off is heard again.
+		_playerAudioSource.mute = !state;
+		_borderSfxAudioSource.mute = !state;
+		_warningSfxAudioSource.mute = !state;
+
 		if(!state)
 		{
 			foreach(AudioSource source in _sfxAudioSources)

@@ -270,6 +270,29 @@ namespace Tests
         }
 
         [Fact]
+        public void J30_SoundSwitchedInTheLevelReachesVoiceBorderAndFuelWarning()
+        {
+            LH.SoundIsOn = false;
+            Launch(15);
+            // Voice, border and warning sources: the hurt line of a bomb, a border touch and low fuel, all muted.
+            AudioSource[] sources = AudioManager.instance.GetComponents<AudioSource>().Skip(1).Take(3).ToArray();
+            Meet(UnityEngine.Object.FindObjectsOfType<BombScript>().Single());
+            Belka.localPosition = new Vector3(3.8f, 0f, 3f);
+            Run(0.1f);
+            Hold(GH.ForwardButton, true);
+            for (int i = 0; i < 200 && Fuel > 19f; i++) Engine.Step(0.5f);
+            Hold(GH.ForwardButton, false);
+            Assert.All(sources, s => Assert.True(s.mute));
+            Assert.True(sources[2].isPlaying);
+            Tap(GH.ResetButton);
+            Tap(Button(GH.PausePanel, "Container/Settings"));
+            Tap(GH.SettingsPanelHandler.SettingsSound.gameObject);
+            Assert.All(sources, s => Assert.False(s.mute));
+            Tap(GH.SettingsPanelHandler.SettingsSound.gameObject);
+            Assert.All(sources, s => Assert.True(s.mute));
+        }
+
+        [Fact]
         public void J31_AimTurnsTheCameraToTheNearestBatteryAndResetTurnsItBack()
         {
             Launch(1);
