@@ -616,7 +616,7 @@ public class BelkaController : MonoBehaviour {
                 // never harm the character.
                 if (!asteroid.IsLevelObject && !asteroid.IsHit && !asteroid.IsBalloon)
                 {
-                    if (!_isHurt)
+                    if (!_isHurt && !_isHit)
                     {
                         _isHit = true;
                         asteroid.IsHit = true;

@@ -385,10 +385,11 @@ namespace Tests
             Meet(UnityEngine.Object.FindObjectsOfType<RocketScript>().First(r => r.IsLevelObject));
             Assert.Equal(1, GH.PlayerLives);
             Run(3.4f);
-            // A flying asteroid takes a fifth of a life; a level asteroid does nothing.
-            AsteroidScript asteroid = null;
-            for (int i = 0; i < 600 && asteroid == null; i++) { Engine.Step(); asteroid = UnityEngine.Object.FindObjectsOfType<AsteroidScript>().FirstOrDefault(a => !a.IsLevelObject); }
-            Meet(asteroid);
+            // A flying asteroid takes a fifth of a life; a second one within its 3.2 s, or a level asteroid, does nothing.
+            AsteroidScript[] flying = { };
+            for (int i = 0; i < 900 && flying.Length < 2; i++) { Engine.Step(); flying = UnityEngine.Object.FindObjectsOfType<AsteroidScript>().Where(a => !a.IsLevelObject).ToArray(); }
+            Meet(flying[0]);
+            Meet(flying[1]);
             Run(0.9f);
             Assert.Equal(1, GH.PlayerLives);
             Assert.Equal(0.8f, GH.GameInterface.LifeSprite.fillAmount, 3);
