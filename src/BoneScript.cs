@@ -124,12 +124,14 @@ public class BoneScript : SpaceObjectScript
         {
             _isOnAntiMagnet = true;
             _isOnMagnet = false;
+            rigidbody.constraints = RigidbodyConstraints.None;
         }
         else
         {
             _isOnAntiMagnet = false;
             // Stops drift left over from the forces the anti-magnet added.
             rigidbody.velocity = Vector3.zero;
+            rigidbody.constraints = RigidbodyConstraints.FreezeAll;
         }
     }
 
