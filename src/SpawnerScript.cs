@@ -1301,11 +1301,9 @@ public class SpawnerScript : MonoBehaviour
 	{
 		_magnetFlag = state;
 
-		// Both the magnet and anti-magnet switches forward the state to OnAntiMagnetSwitchedState
-		// on existing bones.
 		foreach (GameObject a in _currentBones)
 		{
-            a.GetComponent<BoneScript>().OnAntiMagnetSwitchedState(state);
+            a.GetComponent<BoneScript>().OnMagnetSwitchedState(state, 2);
 		}
 	}
 	
