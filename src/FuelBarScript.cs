@@ -32,9 +32,9 @@ public class FuelBarScript : MonoBehaviour {
     /// p is the 0..1 fill fraction, v the amount shown with two decimals.
     /// </summary>
     public void OnValueChanged(float p, float v) {
-        // _lowFuelFlag is never set to true in this class, so the warning runs again on every
-        // update at or below 20%.
+        // The warning starts once; Reset clears the flag so it can start again.
         if (!_lowFuelFlag && p <= 0.2f) {
+            _lowFuelFlag = true;
             _fuelColor.PlayForward();
             _fuelScale.PlayForward();
 
@@ -52,6 +52,7 @@ public class FuelBarScript : MonoBehaviour {
     /// Clears the warning state: rewinds tweens, hides the glow and stops the warning sound.
     /// </summary>
     public void Reset() {
+        _lowFuelFlag = false;
         _fuelColor.ResetToBeginning();
         _fuelScale.ResetToBeginning();
 

@@ -284,6 +284,13 @@ namespace Tests
             Hold(GH.ForwardButton, false);
             Assert.All(sources, s => Assert.True(s.mute));
             Assert.True(sources[2].isPlaying);
+            // The warning's pulse plays once, not again on every fuel update.
+            TweenScale pulse = GH.GameInterface.FuelBar.GetComponent<TweenScale>();
+            Run(0.6f);
+            Engine.Step();
+            bool replayed = pulse.enabled;
+            Engine.Step();
+            Assert.False(replayed || pulse.enabled);
             Tap(GH.ResetButton);
             Tap(Button(GH.PausePanel, "Container/Settings"));
             Tap(GH.SettingsPanelHandler.SettingsSound.gameObject);
