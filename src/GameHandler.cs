@@ -2888,9 +2888,9 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void ActivateScoreMultiplier () {
-    LogHandler.instance.SaveCurrentBonuses();
     int multiplierCount = 2;
     LogHandler.instance.CurrentBonuses[3]--;
+    LogHandler.instance.SaveCurrentBonuses();
     _deactivateBonusActions.Add(DeactivateScoreMultiplier);
     _bonusActionTimers.Add(BonusDuration);
     ScoreMultiplier = multiplierCount;

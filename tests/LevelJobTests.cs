@@ -463,6 +463,21 @@ namespace Tests
         }
 
         [Fact]
+        public void J35_ScoreMultiplierIsSpentAndSaved()
+        {
+            LH.CurrentBonuses[3] = 1;
+            LH.LevelRatings[9] = 1;
+            Open(9);
+            CloseHint();
+            Tap(GH.StartShopHandler.ItemsGrid.GetComponentsInChildren<StartShopItemScript>().Single(r => r.Item.Items[0] == 103).ChooseButton.gameObject);
+            Tap(GH.StartShopHandler.StartButton);
+            Run(1.2f);
+            Tap(GH.GameInterface.BonusContainer.GetComponentInChildren<BoughtBonusScript>().gameObject);
+            Assert.Equal(2, GH.ScoreMultiplier);
+            Assert.Equal("0", PlayerPrefs.GetString("CurrentBonuses").Split(' ')[3]);
+        }
+
+        [Fact]
         public void J35_MagnetBalloonsAndBoosterWorkUntilTheirTimersRunOut()
         {
             LH.CurrentBonuses[0] = LH.CurrentBonuses[1] = LH.CurrentBonuses[7] = 1;
