@@ -95,13 +95,14 @@ namespace Vuforia
         {
 
             // The space scene replaces the background plane only when it is assigned and
-            // SpaceARIsOn; otherwise the plane is shown.
+            // SpaceARIsOn; otherwise the plane, when assigned, is shown.
             if (SpaceScene != null && LogHandler.instance.SpaceARIsOn)
             {
                 SpaceScene.SetActive(true);
-                BgPlane.SetActive(false);
+                if (BgPlane != null)
+                    BgPlane.SetActive(false);
             }
-            else
+            else if (BgPlane != null)
             {
                 BgPlane.SetActive(true);
             }
@@ -125,7 +126,8 @@ namespace Vuforia
 
                 Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
 
-            InfoLabel.SetActive(false);
+            if (InfoLabel != null)
+                InfoLabel.SetActive(false);
             
                 // Start stays enabled only while the target is visible; OnTrackingLost disables it
                 // again.
