@@ -72,6 +72,7 @@ public class SpaceObjectScript : MonoBehaviour {
 
     public void Move(float distance)
     {
+        _speed = CustomSpeed;
         _currentSpeed = CustomSpeed;
         _distance = distance;
         _isMoving = true;
