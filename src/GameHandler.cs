@@ -1801,14 +1801,15 @@ public class GameHandler : MonoBehaviour {
     _noCameraBonesCounter++;
 
     // The index must be read before Remove. For level bones, _distanceLines is kept parallel to
-    // _currentBones, so the same index selects this bone's line.
+    // _currentBones, so the same index selects this bone's line. A spawner's bone, moving or still
+    // held in a paused wave, is not in the list.
     int index = _currentBones.IndexOf(b);
     _currentBones.Remove(b);
 
     SpaceObjectScript sos = b.GetComponent<SpaceObjectScript>();
     _levelObjects.Remove(sos);
 
-    if (isMoving) {
+    if (isMoving || index < 0) {
       SpawnerHandler.DeleteBone(b);
     }
     else { // Кость уровня - удаляем ее линию

@@ -432,6 +432,13 @@ namespace Tests
             Assert.NotEmpty(wave);
             Assert.All(wave, o => Assert.Equal(Belka.parent, o.transform.parent));
             Assert.All(wave, o => Assert.True(o.GetComponent<SpaceObjectScript>() is RocketScript || o.GetComponent<BonusScript>() != null || o.GetComponent<BoneScript>() != null));
+            // A battery caught while its wave is held is gone.
+            var held = Get<List<GameObject>>(s, "_currentPauseSpawnObjects");
+            for (int i = 0; i < 600 && !(held.Count == 2 && held[0].GetComponent<BoneScript>() != null); i++) Engine.Step();
+            GameObject caught = held[0];
+            Meet(caught.transform);
+            Belka.localPosition = Vector3.zero;
+            Assert.True(caught == null);
         }
 
         [Fact]
