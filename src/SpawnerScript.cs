@@ -664,9 +664,10 @@ public class SpawnerScript : MonoBehaviour
 				}
 				else
 				{
-					// RemoveAt while moving forward skips the element after a removed one; the
-					// list is cleared right after, so that element is simply not launched.
+					// Stepping back after RemoveAt keeps the element shifted into slot i from being
+					// skipped.
 					_currentPauseSpawnObjects.RemoveAt(i);
+					i--;
 				}
 			}
 		

@@ -432,13 +432,15 @@ namespace Tests
             Assert.NotEmpty(wave);
             Assert.All(wave, o => Assert.Equal(Belka.parent, o.transform.parent));
             Assert.All(wave, o => Assert.True(o.GetComponent<SpaceObjectScript>() is RocketScript || o.GetComponent<BonusScript>() != null || o.GetComponent<BoneScript>() != null));
-            // A battery caught while its wave is held is gone.
+            // A battery caught while its wave is held is gone, and the rest of the wave still leaves.
             var held = Get<List<GameObject>>(s, "_currentPauseSpawnObjects");
             for (int i = 0; i < 600 && !(held.Count == 2 && held[0].GetComponent<BoneScript>() != null); i++) Engine.Step();
-            GameObject caught = held[0];
+            GameObject caught = held[0], next = held[1];
             Meet(caught.transform);
             Belka.localPosition = Vector3.zero;
             Assert.True(caught == null);
+            for (int i = 0; i < 120 && held.Count > 0; i++) Engine.Step();
+            Assert.True(Get<bool>(next.GetComponent<SpaceObjectScript>(), "_isMoving"));
         }
 
         [Fact]
