@@ -1087,9 +1087,9 @@ public class SpawnerScript : MonoBehaviour
 			}
 			else
 			{
-				// Removing while indexing forward skips the following entry, which is then left
-				// for the next call.
+				// Stepping back after the removal keeps the following entry from being skipped.
 				_currentAsteroids.Remove(_currentAsteroids[i]);
+				i--;
 			}
 		}
 		
@@ -1102,6 +1102,7 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentBombs.Remove(_currentBombs[i]);
+				i--;
 			}
 		
 		}
@@ -1115,6 +1116,7 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentRockets.Remove(_currentRockets[i]);
+				i--;
 			}
 		}
 		
@@ -1127,6 +1129,7 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentCrystals.Remove(_currentCrystals[i]);
+				i--;
 			}
 		}
 	}
