@@ -502,6 +502,11 @@ public class SpawnerScript : MonoBehaviour
 				spaceObj.Appear();
 				spaceObj.Move(_distance, _currentSpeed);
 			
+				if (_slowMoFlag)
+				{
+					spaceObj.OnSlowMoActivated();
+				}
+			
 				if (_balloonsFlag)
 				{
 					go.GetComponent<BoneScript>().OnBalloonsActivated();
