@@ -2104,8 +2104,10 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void ConsumeBonusObject (bool isMoving, GameObject b) {
-    if (isMoving) { // Движущийся бонус удаляет спавнер
+    // A spawner's bonus, moving or still held in a paused wave, is used up like a level bonus.
+    if (isMoving || !b.GetComponent<SpaceObjectScript>().IsLevelObject) { // Движущийся бонус удаляет спавнер
       SpawnerHandler.DeleteBonusObject(b);
+      Destroy(b);
     }
     else { // Иначе - ищем бонус уровня
       for (int i = 0; i < _levelBonuses.Count; i++) {

@@ -441,6 +441,11 @@ namespace Tests
             Assert.True(caught == null);
             for (int i = 0; i < 120 && held.Count > 0; i++) Engine.Step();
             Assert.True(Get<bool>(next.GetComponent<SpaceObjectScript>(), "_isMoving"));
+            // A flying bonus picked up is used up.
+            BonusScript bonus = null;
+            for (int i = 0; i < 900 && bonus == null; i++) { Engine.Step(); bonus = UnityEngine.Object.FindObjectsOfType<BonusScript>().FirstOrDefault(b => Get<bool>(b, "_isMoving")); }
+            Meet(bonus);
+            Assert.True(bonus == null);
         }
 
         [Fact]
