@@ -120,9 +120,8 @@ public class EndGamePopupScript : MonoBehaviour {
 
         EndGameScore.text = LogHandler.instance.LevelBestScores[levelId].ToString();
         EndGameTotalBones.text = score.ToString();
-        // The hours field divides by 1800 and the minutes field is not wrapped at 60, so 125 s
-        // shows 00:02:05.
-        EndGameTime.text = ((int)(levelTime / 1800)).ToString("00") + ":" + ((int)(levelTime / 60)).ToString("00") + ":" + ((int)(levelTime % 60)).ToString("00");
+        // Hours, minutes and seconds, so 125 s shows 00:02:05 and 3725 s shows 01:02:05.
+        EndGameTime.text = ((int)(levelTime / 3600)).ToString("00") + ":" + ((int)(levelTime / 60 % 60)).ToString("00") + ":" + ((int)(levelTime % 60)).ToString("00");
 
         this.gameObject.SetActive(true);
     }
