@@ -251,8 +251,8 @@ public class FailGamePopupScript : MonoBehaviour {
 
             LogHandler.instance.CurrentEnergy += 1;
 
-            // Energy is clamped to 5; going past it also stops the timers.
-            if (LogHandler.instance.CurrentEnergy > 5) {
+            // Energy is clamped to 5; reaching it also stops the timers.
+            if (LogHandler.instance.CurrentEnergy >= 5) {
                 LogHandler.instance.CurrentEnergy = 5;
                 LogHandler.instance.ChangeEnergyTimersState(false);
             }
