@@ -372,7 +372,7 @@ public class BelkaController : MonoBehaviour {
             else if (((_fthDiag.x - _trdDiag.x) * (dir.y - _trdDiag.y) - (_fthDiag.y - _trdDiag.y) * (dir.x - _trdDiag.x)) < 0)
             {
                 rawDir = new Vector2(0, -1);
-                if (_curMoveDir != 3 && _curMoveDir != 0)
+                if (_curMoveDir != 3)
                 {
                     if (_curMoveDir != 0)
                         needCallback = true;
@@ -382,7 +382,7 @@ public class BelkaController : MonoBehaviour {
             else if (((_fstDiag.x - _fthDiag.x) * (dir.y - _fthDiag.y) - (_fstDiag.y - _fthDiag.y) * (dir.x - _fthDiag.x)) < 0)
             {
                 rawDir = new Vector2(1, 0);
-                if (_curMoveDir != 4 && _curMoveDir != 0)
+                if (_curMoveDir != 4)
                 {
                     if (_curMoveDir != 0)
                         needCallback = true;
