@@ -458,7 +458,9 @@ public class GameInterfaceHandler : MonoBehaviour
 	IEnumerator OnMinusLifePartShown(float time, float percent)
 	{
 		yield return new WaitForSeconds(time);
-		// The pulse starts here, but the reset below stops it again in the same frame.
+		// The pulse restarts from the beginning on each partial loss and keeps going.
+		_lifeScale.ResetToBeginning();
+		_lifeScale.enabled = false;
 		if (!_lifeScale.enabled)
 		{
 			_lifeScale.PlayForward();
@@ -469,9 +471,6 @@ public class GameInterfaceHandler : MonoBehaviour
 		LivesLabel.GetComponent<TweenColor>().ResetToBeginning();
 		LivesLabel.GetComponent<TweenColor>().PlayForward();
 		MinusLifePartIcon.SetActive(false);
-		
-		_lifeScale.ResetToBeginning();
-		_lifeScale.enabled = false;
 	}
 	
 	public void OnLifeReset()
