@@ -1893,7 +1893,9 @@ public class GameHandler : MonoBehaviour {
       Belka.ResetHurt(false);
       AudioManager.instance.StopWarningSFX();
 
-      Destroy(_portalLines[0].vectorObject); // Удаляем линию до портала
+      foreach (VectorLine pLine in _portalLines) {
+        Destroy(pLine.vectorObject); // Удаляем линии до портала
+      }
       _portalLines.Clear();
 
       foreach (VectorLine vLine in _distanceLines) {
