@@ -1084,7 +1084,7 @@ public class SpawnerScript : MonoBehaviour
 
 	public void BlowUpEverything()
 	{
-		for (int i = 0; i < _currentAsteroids.Count; i++)
+		for (int i = _currentAsteroids.Count - 1; i >= 0; i--)
 		{
 			if (_currentAsteroids[i] != null)
 			{
@@ -1092,13 +1092,12 @@ public class SpawnerScript : MonoBehaviour
 			}
 			else
 			{
-				// Stepping back after the removal keeps the following entry from being skipped.
+				// Walking back from the end, neither this removal nor BlowUp's own skips an entry.
 				_currentAsteroids.Remove(_currentAsteroids[i]);
-				i--;
 			}
 		}
 		
-		for (int i = 0; i < _currentBombs.Count; i++)
+		for (int i = _currentBombs.Count - 1; i >= 0; i--)
 		{
 			if (_currentBombs[i] != null)
 			{
@@ -1107,12 +1106,11 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentBombs.Remove(_currentBombs[i]);
-				i--;
 			}
 		
 		}
 		
-		for (int i = 0; i < _currentRockets.Count; i++)
+		for (int i = _currentRockets.Count - 1; i >= 0; i--)
 		{
 			if (_currentRockets[i] != null)
 			{
@@ -1121,11 +1119,10 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentRockets.Remove(_currentRockets[i]);
-				i--;
 			}
 		}
 		
-		for (int i = 0; i < _currentCrystals.Count; i++)
+		for (int i = _currentCrystals.Count - 1; i >= 0; i--)
 		{
 			if (_currentCrystals[i] != null)
 			{
@@ -1134,7 +1131,6 @@ public class SpawnerScript : MonoBehaviour
 			else
 			{
 				_currentCrystals.Remove(_currentCrystals[i]);
-				i--;
 			}
 		}
 	}
