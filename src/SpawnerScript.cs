@@ -1137,7 +1137,7 @@ public class SpawnerScript : MonoBehaviour
 	
 	/// <summary>
 	/// Destroys every tracked object, including ones held in a pause wave, and empties the shared
-	/// lists; the per-type lists keep their now destroyed entries.
+	/// and per-type lists, so the bonus switches find no destroyed entries.
 	/// </summary>
 	public void ClearSpaceObjects()
 	{
@@ -1148,6 +1148,12 @@ public class SpawnerScript : MonoBehaviour
 		
         _currentSpaceObjects.Clear();
         _existingSpaceObjects.Clear();
+        _currentBones.Clear();
+        _currentAsteroids.Clear();
+        _currentCrystals.Clear();
+        _currentBonuses.Clear();
+        _currentBombs.Clear();
+        _currentRockets.Clear();
     }
 
 	public void DeleteBone(GameObject b)

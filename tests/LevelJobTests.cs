@@ -492,6 +492,23 @@ namespace Tests
         }
 
         [Fact]
+        public void J35_AMagnetUsedAfterARestartRunsOutCleanly()
+        {
+            LH.CurrentBonuses[0] = 1;
+            Launch(12);
+            var spawned = Get<List<GameObject>>(GH.SpawnerHandler, "_currentBones");
+            for (int i = 0; i < 900 && spawned.Count == 0; i++) Engine.Step();
+            // The first run's flying batteries go with the restart; the magnet's end must not reach them.
+            Tap(GH.ResetButton);
+            Tap(Button(GH.PausePanel, "Container/Restart"));
+            Tap(GH.StartShopHandler.StartButton);
+            Run(1.2f);
+            Tap(GH.GameInterface.BonusContainer.GetComponentsInChildren<BoughtBonusScript>().Single(b => b.Item == ShopItemType.MAGNET).gameObject);
+            Run(GH.BonusDuration + 0.5f);
+            Assert.False(Get<bool>(GH, "_magnetFlag"));
+        }
+
+        [Fact]
         public void J35_MagnetBalloonsAndBoosterWorkUntilTheirTimersRunOut()
         {
             LH.CurrentBonuses[0] = LH.CurrentBonuses[1] = LH.CurrentBonuses[7] = 1;
