@@ -648,7 +648,7 @@ public class SpawnerScript : MonoBehaviour
 		{
 			// Held objects are launched with speed 1; rockets use their own Move overload without
 			// a speed.
-			float c = 1;
+			float speed = 1;
 			for (int i = 0; i < _currentPauseSpawnObjects.Count; i++)
 			{
 				if (_currentPauseSpawnObjects[i] != null)
@@ -659,7 +659,7 @@ public class SpawnerScript : MonoBehaviour
 					}
 					else
 					{
-						_currentPauseSpawnObjects[i].GetComponent<SpaceObjectScript>().Move(_distance, c);
+						_currentPauseSpawnObjects[i].GetComponent<SpaceObjectScript>().Move(_distance, speed);
 					}
 				
 					if (_slowMoFlag)
@@ -697,7 +697,7 @@ public class SpawnerScript : MonoBehaviour
 	{
 		if (_objectRandomList.Count > 0)
 		{
-			int goldmine;
+			int powerLevel;
 			GameObject go;
 			
 			int r = _objectRandomList[Random.Range(0, _objectRandomList.Count)];
@@ -784,9 +784,9 @@ public class SpawnerScript : MonoBehaviour
 			
 				if (_magnetFlag)
 				{
-					LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out goldmine);
+					LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out powerLevel);
 					
-					go.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + goldmine - 1);
+					go.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + powerLevel - 1);
 				}
 				else if (_antiMagnetFlag)
 				{
