@@ -224,7 +224,7 @@ public class SpawnerScript : MonoBehaviour
 							_spawnForwards[j] = SpawnPoint.forward;
 							// SUPERCHAOTIC adds up to 0.4 per axis to the flight direction, so
 							// objects no longer fly straight along the spawn ray.
-							_spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));;
+							_spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));
 									
 							_currentSpeed = 0;
 							
@@ -308,7 +308,7 @@ public class SpawnerScript : MonoBehaviour
 									transform.forward = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 									position = transform.parent.InverseTransformPoint(SpawnPoint.position);
 									_spawnForwards[j] = SpawnPoint.forward;
-									_spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));;
+									_spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));
 								
 									_currentSpeed = 0;
 							
@@ -636,7 +636,7 @@ public class SpawnerScript : MonoBehaviour
 				              transform.forward = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f));
 				              position = transform.parent.InverseTransformPoint(SpawnPoint.position);
 				              _spawnForwards[j] = SpawnPoint.forward;
-				              _spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));;
+				              _spawnForwards[j] += new Vector3(Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f), Random.Range(-0.4f, 0.4f));
 				              break;
 				    }
 					
