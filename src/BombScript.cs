@@ -35,14 +35,14 @@ public class BombScript : SpaceObjectScript {
 
     public void BlowUp(bool self)
     {
-        GameObject _blowUp = Instantiate(Explosion, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject explosion = Instantiate(Explosion, Vector3.zero, Quaternion.identity) as GameObject;
         // Explosions are parented next to the character so they sit in the same space, which
         // matters when the scene is placed in AR.
-        _blowUp.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        explosion.transform.parent = GameHandler.Instance.Belka.transform.parent;
         if (self)
-            _blowUp.transform.position = transform.position;
+            explosion.transform.position = transform.position;
         else
-            _blowUp.transform.position = GameHandler.Instance.Belka.CameraJoint.transform.position;
+            explosion.transform.position = GameHandler.Instance.Belka.CameraJoint.transform.position;
         // Unregisters the bomb from the game handler before destroying it so its list never holds
         // a destroyed object.
         GameHandler.Instance.DeleteBomb(gameObject);
@@ -53,10 +53,10 @@ public class BombScript : SpaceObjectScript {
     public override void DestroySpaceObject()
     {
         base.DestroySpaceObject();
-        GameObject _blowUp = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
-        _blowUp.transform.parent = GameHandler.Instance.Belka.transform.parent;
-        _blowUp.transform.localPosition = transform.localPosition;
-        _blowUp.transform.up = transform.forward;
+        GameObject particles = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
+        particles.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        particles.transform.localPosition = transform.localPosition;
+        particles.transform.up = transform.forward;
         GameHandler.Instance.DeleteBomb(gameObject);
         Destroy(gameObject);
     }
