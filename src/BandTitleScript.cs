@@ -6,12 +6,12 @@ public class BandTitleScript : MonoBehaviour {
 	
 	private void Start()
 	{
-		string nm = GetComponent<UISprite>().spriteName;
+		string spriteName = GetComponent<UISprite>().spriteName;
 		if(LogHandler.instance.LanguageInternationalFlag)
 		{
 			if(!_intFlag)
 			{
-				GetComponent<UISprite>().spriteName = nm + "_eng";
+				GetComponent<UISprite>().spriteName = spriteName + "_eng";
 			}
 			UISpriteData sData = GetComponent<UISprite>().GetAtlasSprite();
 			GetComponent<UISprite>().width = sData.width;
@@ -23,10 +23,10 @@ public class BandTitleScript : MonoBehaviour {
 	
 	public void OnTitleChanged()
 	{
-		string nm = GetComponent<UISprite>().spriteName;
+		string spriteName = GetComponent<UISprite>().spriteName;
 		if(LogHandler.instance.LanguageInternationalFlag)
 		{
-			GetComponent<UISprite>().spriteName = nm + "_eng";
+			GetComponent<UISprite>().spriteName = spriteName + "_eng";
 			UISpriteData sData = GetComponent<UISprite>().GetAtlasSprite();
 			GetComponent<UISprite>().width = sData.width;
 			GetComponent<UISprite>().height = sData.height;
@@ -36,12 +36,12 @@ public class BandTitleScript : MonoBehaviour {
 	
 	private void OnUpdated()
 	{
-		string nm = GetComponent<UISprite>().spriteName;
+		string spriteName = GetComponent<UISprite>().spriteName;
 		if(LogHandler.instance.LanguageInternationalFlag)
 		{
 			if(!_intFlag)
 			{
-				GetComponent<UISprite>().spriteName = nm + "_eng";
+				GetComponent<UISprite>().spriteName = spriteName + "_eng";
 			}
 			UISpriteData sData = GetComponent<UISprite>().GetAtlasSprite();
 			GetComponent<UISprite>().width = sData.width;
@@ -52,7 +52,7 @@ public class BandTitleScript : MonoBehaviour {
 		{
 			if(_intFlag)
 			{
-				GetComponent<UISprite>().spriteName = nm.Remove(nm.Length - 4, 4);
+				GetComponent<UISprite>().spriteName = spriteName.Remove(spriteName.Length - 4, 4);
 			}
 			UISpriteData sData = GetComponent<UISprite>().GetAtlasSprite();
 			GetComponent<UISprite>().width = sData.width;

@@ -19,9 +19,9 @@ public class StopButtonScript : MonoBehaviour {
 	void Start () {
         _sprite = GetComponent<UISprite>();
         
-        string str = _sprite.spriteName;
+        string spriteName = _sprite.spriteName;
         if(LogHandler.instance.LanguageInternationalFlag) {
-            if(!_intFlag) _sprite.spriteName = str + "_eng";
+            if(!_intFlag) _sprite.spriteName = spriteName + "_eng";
             _intFlag = true;
         }
         LogHandler.instance.onLanguageUpdated += OnUpdated;
@@ -32,25 +32,25 @@ public class StopButtonScript : MonoBehaviour {
     /// </summary>
     public void OnTitleChanged() {
         
-        string str = _sprite.spriteName;
+        string spriteName = _sprite.spriteName;
         
         if(LogHandler.instance.LanguageInternationalFlag) {
-            _sprite.spriteName = str + "_eng";
+            _sprite.spriteName = spriteName + "_eng";
             _intFlag = true;
         }
     }
 
     void OnUpdated() {
 
-        string str = _sprite.spriteName;
+        string spriteName = _sprite.spriteName;
         
         if(LogHandler.instance.LanguageInternationalFlag) {
-            if(!_intFlag) _sprite.spriteName = str + "_eng";
+            if(!_intFlag) _sprite.spriteName = spriteName + "_eng";
             _intFlag = true;
         }
         else {
             // Removing four characters undoes the "_eng" suffix, e.g. "stop_eng" becomes "stop".
-            if(_intFlag) _sprite.spriteName = str.Remove(str.Length - 4, 4);
+            if(_intFlag) _sprite.spriteName = spriteName.Remove(spriteName.Length - 4, 4);
             _intFlag = false;
         }
     }
