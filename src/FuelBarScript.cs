@@ -29,11 +29,11 @@ public class FuelBarScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// p is the 0..1 fill fraction, v the amount shown with two decimals.
+    /// percent is the 0..1 fill fraction, value the amount shown with two decimals.
     /// </summary>
-    public void OnValueChanged(float p, float v) {
+    public void OnValueChanged(float percent, float value) {
         // The warning starts once; Reset clears the flag so it can start again.
-        if (!_lowFuelFlag && p <= 0.2f) {
+        if (!_lowFuelFlag && percent <= 0.2f) {
             _lowFuelFlag = true;
             _fuelColor.PlayForward();
             _fuelScale.PlayForward();
@@ -43,9 +43,9 @@ public class FuelBarScript : MonoBehaviour {
             AudioManager.instance.PlayWarningSFX();
         }
 
-        Bar.fillAmount = p;
+        Bar.fillAmount = percent;
 
-        CountLabel.text = v.ToString("0.00");
+        CountLabel.text = value.ToString("0.00");
     }
 
     /// <summary>
