@@ -19,7 +19,7 @@ public class MessagePopupScript : MonoBehaviour
     /// <summary>
     /// Fills the level goal popup. A levelId of zero or less is labelled as the tutorial.
     /// </summary>
-    public void Init(int levelId, string s, int iconType, int[] scores, int emptyCount = 0)
+    public void Init(int levelId, string message, int iconType, int[] scores, int emptyCount = 0)
     {
         if (LogHandler.instance.LanguageInternationalFlag)
         {
@@ -189,10 +189,10 @@ public class MessagePopupScript : MonoBehaviour
         AimsGrid.Reposition();
 
         // An empty string shows the default goal text in the current language.
-        if (!s.Equals(string.Empty))
+        if (!message.Equals(string.Empty))
         {
             MessageLabel.gameObject.SetActive(true);
-            MessageLabel.text = s;
+            MessageLabel.text = message;
         }
         else
         {

@@ -13,9 +13,9 @@ public class MiniMessagePopupScript : MonoBehaviour
     /// The OK button collider is disabled until its opening tween ends, so it cannot be tapped
     /// mid-animation.
     /// </summary>
-    public void Init(string s)
+    public void Init(string message)
     {
-        MessageLabel.text = s;
+        MessageLabel.text = message;
 
         OkButtonTween.ResetToBeginning();
         OkButtonTween.Play();
