@@ -20,9 +20,9 @@ public class CameraJointScript : MonoBehaviour
     
     }
 
-    public void Init(Transform obj)
+    public void Init(Transform target)
     {
-        ObjectToFollow = obj;
+        ObjectToFollow = target;
         _isFollowing = true;
     }
 
