@@ -74,10 +74,10 @@ public class BoneScript : SpaceObjectScript
             GameHandler.Instance.CatchBone(gameObject, Type, _isMoving);
             // The effect is parented to the character's parent and placed at the bone's local
             // position, so it shows in the same tracked space.
-            GameObject prefab = Instantiate(GameHandler.Instance.CaughtBoneEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-            prefab.transform.parent = GameHandler.Instance.Belka.transform.parent;
-            prefab.transform.localPosition = transform.localPosition;
-            prefab.transform.up = -GameHandler.Instance.Belka.transform.forward;
+            GameObject effect = Instantiate(GameHandler.Instance.CaughtBoneEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            effect.transform.parent = GameHandler.Instance.Belka.transform.parent;
+            effect.transform.localPosition = transform.localPosition;
+            effect.transform.up = -GameHandler.Instance.Belka.transform.forward;
             Destroy(gameObject);
             
         }
@@ -92,10 +92,10 @@ public class BoneScript : SpaceObjectScript
     public override void DestroySpaceObject()
     {
         base.DestroySpaceObject();
-        GameObject prefab = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
-        prefab.transform.parent = GameHandler.Instance.Belka.transform.parent;
-        prefab.transform.localPosition = transform.localPosition;
-        prefab.transform.up = transform.forward;
+        GameObject particles = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
+        particles.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        particles.transform.localPosition = transform.localPosition;
+        particles.transform.up = transform.forward;
         // The bone unregisters from GameHandler before the object is destroyed.
         GameHandler.Instance.DeleteBone(gameObject);
         Destroy(this.gameObject);

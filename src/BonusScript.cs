@@ -52,10 +52,10 @@ public class BonusScript : SpaceObjectScript
     public override void DestroySpaceObject()
     {
         base.DestroySpaceObject();
-        GameObject prefab = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
-        prefab.transform.parent = GameHandler.Instance.Belka.transform.parent;
-        prefab.transform.localPosition = transform.localPosition;
-        prefab.transform.up = transform.forward;
+        GameObject particles = Instantiate(GameHandler.Instance.DestroyParticles, Vector3.zero, Quaternion.identity) as GameObject;
+        particles.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        particles.transform.localPosition = transform.localPosition;
+        particles.transform.up = transform.forward;
         // Passes _isMoving so GameHandler can tell moving pickups from placed ones.
         GameHandler.Instance.DeleteBonusObject(_isMoving, gameObject);
         Destroy(this.gameObject);

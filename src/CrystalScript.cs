@@ -49,9 +49,9 @@ public class CrystalScript : SpaceObjectScript
     /// </summary>
     public void BlowUp()
     {
-        GameObject prefab = Instantiate(Explosion, Vector3.zero, Quaternion.identity)as GameObject;
-        prefab.transform.parent = GameHandler.Instance.Belka.transform.parent;
-        prefab.transform.localPosition = transform.localPosition;
+        GameObject explosion = Instantiate(Explosion, Vector3.zero, Quaternion.identity)as GameObject;
+        explosion.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        explosion.transform.localPosition = transform.localPosition;
         GameHandler.Instance.DeleteCrystal(gameObject);
         
         Destroy(gameObject);
@@ -60,10 +60,10 @@ public class CrystalScript : SpaceObjectScript
     public override void DestroySpaceObject()
     {
         base.DestroySpaceObject();
-        GameObject prefab = Instantiate(GameHandler.Instance.DestroyParticles,Vector3.zero, Quaternion.identity) as GameObject;
-        prefab.transform.parent = GameHandler.Instance.Belka.transform.parent;
-        prefab.transform.localPosition = transform.localPosition;
-        prefab.transform.up = transform.forward;
+        GameObject particles = Instantiate(GameHandler.Instance.DestroyParticles,Vector3.zero, Quaternion.identity) as GameObject;
+        particles.transform.parent = GameHandler.Instance.Belka.transform.parent;
+        particles.transform.localPosition = transform.localPosition;
+        particles.transform.up = transform.forward;
         GameHandler.Instance.DeleteCrystal(this.gameObject);
         Destroy(this.gameObject);
     }
