@@ -413,7 +413,7 @@ public class StartShopHandler : MonoBehaviour
     {
         // The last level when no level is locked. Example: ratings [3,1,-1] gives 1, the last open
         // level, logged below as "max open lvl".
-        int maxLockedLevelId = LogHandler.instance.LevelRatings.Count - 1;
+        int maxOpenLevelId = LogHandler.instance.LevelRatings.Count - 1;
 
         for (int i = 0; i < LogHandler.instance.LevelRatings.Count; i++)
         {
@@ -421,7 +421,7 @@ public class StartShopHandler : MonoBehaviour
             if (LogHandler.instance.LevelRatings[i] == -1)
             {
                 // Index of the level just before the first locked one.
-                maxLockedLevelId = i - 1;
+                maxOpenLevelId = i - 1;
                 break;
             }
         }
@@ -454,7 +454,7 @@ public class StartShopHandler : MonoBehaviour
 
                 flurryParams.Add("lvl", LogHandler.instance.CurrentLevelId.ToString());
                 flurryParams.Add("name", si.Name);
-                flurryParams.Add("max open lvl", maxLockedLevelId.ToString());
+                flurryParams.Add("max open lvl", maxOpenLevelId.ToString());
 
                 FlurryHandler.instance.LogEvent("BoosterShop", flurryParams);
             }
@@ -483,7 +483,7 @@ public class StartShopHandler : MonoBehaviour
 
                 flurryParams.Add("lvl", LogHandler.instance.CurrentLevelId.ToString());
                 flurryParams.Add("name", si.Name);
-                flurryParams.Add("max open lvl", maxLockedLevelId.ToString());
+                flurryParams.Add("max open lvl", maxOpenLevelId.ToString());
 
                 FlurryHandler.instance.LogEvent("BoosterShop", flurryParams);
             }
