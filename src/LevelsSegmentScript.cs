@@ -187,7 +187,7 @@ public class LevelsSegmentScript : MonoBehaviour
         Open();
 
         Vector3[] warldCornersScrollView = LevelScrollView.panel.worldCorners;
-        Vector3 iconCenter = (warldCornersScrollView[2] + warldCornersScrollView[0]) * 0.5f;
+        Vector3 viewCenter = (warldCornersScrollView[2] + warldCornersScrollView[0]) * 0.5f;
 
         // CurrentLevelId is used directly as a child index, so it must be local to this segment's
         // container.
@@ -195,7 +195,7 @@ public class LevelsSegmentScript : MonoBehaviour
 
         Transform cachedTransform = LevelScrollView.panel.cachedTransform;
         Vector3 targetLocal = cachedTransform.InverseTransformPoint(targetCenter);
-        Vector3 panelCenter = cachedTransform.InverseTransformPoint(iconCenter);
+        Vector3 panelCenter = cachedTransform.InverseTransformPoint(viewCenter);
 
         // Offset in panel space between the target icon and the visible centre; axes the view
         // cannot scroll are zeroed.
