@@ -229,10 +229,9 @@ public class LevelsSegmentScript : MonoBehaviour
         {
             List<Vector3> pointsPositions = new List<Vector3>();
 
-            Vector3 d = levelIcons[i].position;
             // One tenth of the vector from the next icon to this one; eleven steps from the next
             // icon land exactly on this icon.
-            Vector3 direction = new Vector3((d.x - levelIcons[i + 1].position.x) / 10.0f, (levelIcons[i].position.y - levelIcons[i + 1].position.y) / 10.0f, (levelIcons[i].position.z - levelIcons[i + 1].position.z) / 10.0f);
+            Vector3 direction = new Vector3((levelIcons[i].position.x - levelIcons[i + 1].position.x) / 10.0f, (levelIcons[i].position.y - levelIcons[i + 1].position.y) / 10.0f, (levelIcons[i].position.z - levelIcons[i + 1].position.z) / 10.0f);
 
             for (int j = 0; j < 11; j++)
             {
@@ -270,8 +269,7 @@ public class LevelsSegmentScript : MonoBehaviour
             {
                 List<Vector3> pointsPositions = new List<Vector3>();
 
-                Vector3 d = levelIcons[levelIcons.Length - 1].position;
-                Vector3 direction = new Vector3((d.x - _repairButton.position.x) / 10.0f, (levelIcons[levelIcons.Length - 1].position.y - _repairButton.position.y) / 10.0f, (levelIcons[levelIcons.Length - 1].position.z - _repairButton.position.z) / 10.0f);
+                Vector3 direction = new Vector3((levelIcons[levelIcons.Length - 1].position.x - _repairButton.position.x) / 10.0f, (levelIcons[levelIcons.Length - 1].position.y - _repairButton.position.y) / 10.0f, (levelIcons[levelIcons.Length - 1].position.z - _repairButton.position.z) / 10.0f);
 
                 for (int j = 0; j < 11; j++)
                 {
