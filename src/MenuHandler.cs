@@ -78,9 +78,6 @@ public class MenuHandler : MonoBehaviour
 
 	private void Start()
 	{
-	    string _message = string.Empty;
-	    string _title = string.Empty;
-
         CurrencyShop.Init();
 		InitOneSignal();
 
