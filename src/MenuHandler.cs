@@ -994,8 +994,8 @@ public class MenuHandler : MonoBehaviour
 		LoadingBar.value = _asynco.progress;
 		// This turns load progress from a 0..1 fraction into a whole percentage: 0.456 shows as
 		// "45 %".
-		int _temp = (int)(_asynco.progress * 100.0f);
-		LoadingLabel.text = _temp.ToString() + " %";
+		int _percent = (int)(_asynco.progress * 100.0f);
+		LoadingLabel.text = _percent.ToString() + " %";
 	}
 
 	private IEnumerator LoadGame(string sceneName)
