@@ -387,9 +387,9 @@ public class MenuHandler : MonoBehaviour
 	/// </summary>
 	public void OnRestoreEnergyPressed()
 	{
-		if (LogHandler.instance.BankCoins >= 10)
+		if (LogHandler.instance.BankCoins >= LogHandler.instance.EnergyPiecePrice)
 		{
-			LogHandler.instance.BankCoins -= 10;
+			LogHandler.instance.BankCoins -= LogHandler.instance.EnergyPiecePrice;
 			LogHandler.instance.SaveBankCoins();
 			CurrencyShopHandler.OnBankCoinsChanged.Invoke();
 
