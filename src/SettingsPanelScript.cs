@@ -27,7 +27,7 @@ public class SettingsPanelScript : MonoBehaviour {
         // InversedCameraIsOn is stored as an int: -1 shows the toggle as checked, any other value
         // as unchecked. OnInversedCameraStateChange writes the matching pair (checked gives -1,
         // unchecked gives 1).
-        SettingsInvCam.Init(LogHandler.instance.InversedCameraIsOn != -1 ? false : true, OnInversedCameraStateChange);
+        SettingsInvCam.Init(LogHandler.instance.InversedCameraIsOn == -1, OnInversedCameraStateChange);
 
         // Calling the handlers directly pushes the saved sound and music states into AudioManager
         // at startup, which the toggle Init alone does not do.
