@@ -122,7 +122,7 @@ public class LevelButtonScript : MonoBehaviour
 	public void Disable()
 	{
 		// Greys the frame and blocks clicks. Init restores both.
-		Frame.color = (Color)new Color32(80, 80, 80, 255);
+		Frame.color = new Color32(80, 80, 80, 255);
 		collider.enabled = false;
 	}
 	
