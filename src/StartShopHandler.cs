@@ -426,7 +426,7 @@ public class StartShopHandler : MonoBehaviour
             }
         }
 
-        if (si.CurrencyId == 1)
+        if (si.CurrencyId == (int)CurrencyType.BONES)
         {
             // Not enough currency opens the currency shop instead of buying.
             if (LogHandler.instance.BankBones < si.Price)

@@ -79,11 +79,11 @@ public class StartShopItemScript : MonoBehaviour
             IconBg.spriteName = "frame_item_2";
         }
 
-        if (item.CurrencyId == 1)
+        if (item.CurrencyId == (int)CurrencyType.BONES)
         {
             CurrencyIcon.spriteName = "icon_battery";
         }
-        else if (item.CurrencyId == 2)
+        else if (item.CurrencyId == (int)CurrencyType.COINS)
         {
             CurrencyIcon.spriteName = "icon_money";
         }
