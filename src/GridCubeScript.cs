@@ -9,8 +9,8 @@ public class GridCubeScript : MonoBehaviour {
 
 	void Update() {
 		if (_fadeOutFlag) {
-			// The timer is halved per second, so Lerp reaches the default colour after two
-			// seconds, yet the flag stays set until the timer passes 2.0, roughly four seconds.
+			// The timer grows by half a second per second, so Lerp reaches the default colour after
+			// two seconds, yet the flag stays set until the timer passes 2.0, roughly four seconds.
 			renderer.material.color = Color.Lerp(_activeColour, _defaultColour, _timer);
 			
 			if (_timer < 2.0f) {

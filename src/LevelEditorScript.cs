@@ -29,8 +29,9 @@ public class LevelEditorScript : MonoBehaviour {
 		GameObject obj;
 		
 		foreach (SpaceObject spaceObj in objects) {
-			// The stored type id picks the prefab by index, so Objects must hold eight prefabs in
-			// this enum order; unknown ids are skipped.
+			// The stored type id picks the prefab, so Objects must hold eight prefabs in the order
+			// of the cases below (asteroid, bomb, rocket, crystal, bonus, bone, portal, character);
+			// unknown ids are skipped.
 			switch ((SpaceObjectType)spaceObj.TypeId) {
 			case SpaceObjectType.ASTEROID:
 				obj = Instantiate(Objects[0]) as GameObject;
