@@ -349,7 +349,7 @@ public class AudioManager : MonoBehaviour {
 	{
 		if(!_warningSfxAudioSource.isPlaying)
 		{
-			_warningSfxAudioSource.clip = SFX[18];
+			_warningSfxAudioSource.clip = SFX[(int)SFXClips.Warning];
 			_warningSfxAudioSource.Play();
 
 			if(!_soundIsON)
