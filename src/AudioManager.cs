@@ -158,7 +158,7 @@ public class AudioManager : MonoBehaviour {
 
 	public void LoadCharacterClips(int index)
 	{
-		string temp = string.Empty;
+		string prefix = string.Empty;
 
 		CharGoodClips = new List<AudioClip>();
 		CharHurtClips = new List<AudioClip>();
@@ -168,25 +168,25 @@ public class AudioManager : MonoBehaviour {
 		// index picks one of the six _charPaths entries (0 to 5). Clips are sorted by the text
 		// before the first underscore, so "hurt_2" goes to CharHurtClips and other prefixes are
 		// ignored.
-		AudioClip[] tempClips = Resources.LoadAll<AudioClip>(_charPaths[index]);
+		AudioClip[] clips = Resources.LoadAll<AudioClip>(_charPaths[index]);
 
-		foreach(AudioClip clip in tempClips)
+		foreach(AudioClip clip in clips)
 		{
-			temp = clip.name.Split(new char[]{'_'})[0];
+			prefix = clip.name.Split(new char[]{'_'})[0];
 
-			if(temp.Equals("good"))
+			if(prefix.Equals("good"))
 			{
 				CharGoodClips.Add(clip);
 			}
-			else if(temp.Equals("hurt"))
+			else if(prefix.Equals("hurt"))
 			{
 				CharHurtClips.Add(clip);
 			}
-			else if(temp.Equals("start"))
+			else if(prefix.Equals("start"))
 			{
 				CharStartClips.Add(clip);
 			}
-			else if(temp.Equals("end"))
+			else if(prefix.Equals("end"))
 			{
 				CharEndClips.Add(clip);
 			}
@@ -258,17 +258,17 @@ public class AudioManager : MonoBehaviour {
     {
 		// Each effect gets its own source so effects can overlap. CheckSFXAudioSources removes
 		// sources once they stop playing.
-		AudioSource temp = gameObject.AddComponent<AudioSource>();
+		AudioSource source = gameObject.AddComponent<AudioSource>();
 
-		temp.clip = SFX[(int)name];
-		temp.Play();
+		source.clip = SFX[(int)name];
+		source.Play();
 
 		if(!_soundIsON)
 		{
-			temp.mute = true;
+			source.mute = true;
 		}
 
-		_sfxAudioSources.Add(temp);
+		_sfxAudioSources.Add(source);
     }
 
 	public void PlayMusic(MusicClips name, bool withFadeIn)
