@@ -1844,9 +1844,7 @@ public class GameHandler : MonoBehaviour {
     Vector3 direction;
     VectorLine line;
 
-    PortalScript ps;
-    foreach (PortalScript p in _levelPortals) { // Открываем порталы
-      ps = p as PortalScript;
+    foreach (PortalScript ps in _levelPortals) { // Открываем порталы
       ps.gameObject.SetActive(true);
       ps.Appear();
 
@@ -2668,45 +2666,38 @@ public class GameHandler : MonoBehaviour {
   }
 
   void AppearLevelObjects () { // Появление объектов уровня
-    SpaceObjectScript sos;
-    foreach (AsteroidScript go in _levelAsteroids) {
-      sos = go as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+    foreach (AsteroidScript asteroid in _levelAsteroids) {
+      asteroid.gameObject.SetActive(true);
+      asteroid.Appear();
     }
     foreach (CrystalScript cs in _levelCrystals) {
-      sos = cs as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+      cs.gameObject.SetActive(true);
+      cs.Appear();
     }
     foreach (BombScript bs in _levelBombs) {
-      sos = bs as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+      bs.gameObject.SetActive(true);
+      bs.Appear();
     }
     foreach (RocketScript rs in _levelRockets) {
-      sos = rs as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+      rs.gameObject.SetActive(true);
+      rs.Appear();
     }
     foreach (BonusScript bs in _levelBonuses) {
-      sos = bs as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+      bs.gameObject.SetActive(true);
+      bs.Appear();
     }
     // The lines are appended in _levelBones order, matching the order in which LoadLevelObjects
     // added these bones to _currentBones. The lines stay hidden until SetMoveButtonActive shows
     // them.
     foreach (BoneScript bs in _levelBones) { // Кости появляются вместе с линиями до них
-      sos = bs as SpaceObjectScript;
-      sos.gameObject.SetActive(true);
-      sos.Appear();
+      bs.gameObject.SetActive(true);
+      bs.Appear();
       
       List<Vector3> points = new List<Vector3>();
       Vector3 direction = new Vector3( // Шаг от персонажа к кости
-                              (sos.transform.position.x - Belka.MainCollider.transform.position.x) / 10f,
-                              (sos.transform.position.y - Belka.MainCollider.transform.position.y) / 10f,
-                              (sos.transform.position.z - Belka.MainCollider.transform.position.z) / 10f
+                              (bs.transform.position.x - Belka.MainCollider.transform.position.x) / 10f,
+                              (bs.transform.position.y - Belka.MainCollider.transform.position.y) / 10f,
+                              (bs.transform.position.z - Belka.MainCollider.transform.position.z) / 10f
                           );
       
       for (int j = 0; j < 10; j++) { 
@@ -2774,18 +2765,14 @@ public class GameHandler : MonoBehaviour {
   }
 
   void OnBalloonsActivated () {
-    SpaceObjectScript sos;
-    foreach (SpaceObjectScript go in _levelObjects) {
-      sos = go as SpaceObjectScript;
+    foreach (SpaceObjectScript sos in _levelObjects) {
       sos.OnBalloonsActivated();
     }
     SpawnerHandler.OnBalloonsActivated();
   }
 
   void OnBalloonsDeactivated () {
-    SpaceObjectScript sos;
-    foreach (SpaceObjectScript go in _levelObjects) {
-      sos = go as SpaceObjectScript;
+    foreach (SpaceObjectScript sos in _levelObjects) {
       sos.OnBalloonsDeactivated();
     }
     SpawnerHandler.OnBalloonsDeactivated();
