@@ -1968,10 +1968,10 @@ public class GameHandler : MonoBehaviour {
       }
 
       if (_magnetFlag) { // Если флаг магнита взведен
-        int temp; LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out temp);
+        int powerUpgrade; LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out powerUpgrade);
         // The strength is 1 + the upgrade level. When the upgrade is missing, TryGetValue leaves
-        // temp at 0, which gives strength 1.
-        bone.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + temp - 1);
+        // powerUpgrade at 0, which gives strength 1.
+        bone.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + powerUpgrade - 1);
       }
       else if (_antiMagnetFlag) {
         bone.GetComponent<BoneScript>().OnAntiMagnetSwitchedState(true);
@@ -2361,16 +2361,16 @@ public class GameHandler : MonoBehaviour {
       case 1:
         List<Vector3> points = new List<Vector3>();
 
-        Vector3 ccp = Belka.MainCollider.transform.position + Vector3.up * 75f;
+        Vector3 lineStart = Belka.MainCollider.transform.position + Vector3.up * 75f;
 
         Vector3 step = new Vector3(
-                           (_currentBones[0].transform.position.x - ccp.x) / 10f,
-                           (_currentBones[0].transform.position.y - ccp.y) / 10f,
-                           (_currentBones[0].transform.position.z - ccp.z) / 10f
+                           (_currentBones[0].transform.position.x - lineStart.x) / 10f,
+                           (_currentBones[0].transform.position.y - lineStart.y) / 10f,
+                           (_currentBones[0].transform.position.z - lineStart.z) / 10f
                        );
 
         for (int i = 0; i < 12; i++) {
-          points.Add(ccp + i * step);
+          points.Add(lineStart + i * step);
         }
 
         VectorLine line = new VectorLine("DistanceLine", points.ToArray(), DistanceLineMaterial, 10f, LineType.Continuous);
@@ -3107,7 +3107,7 @@ public class GameHandler : MonoBehaviour {
     if (!LogHandler.instance.AdsOffFlag) {
       if (adReady && _currentLevel.Id > 3) {
         LogHandler.instance.AdsCounter++;
-        bool flagSum = true;
+        bool showAdMob = true;
         // The other ad network is used on every third eligible transition, or when an earlier
         // attempt was postponed by its 120 s limit. Otherwise AdMob is shown.
         if (LogHandler.instance.ShowUAdFlag || LogHandler.instance.AdsCounter % 3 == 0) {
@@ -3118,7 +3118,7 @@ public class GameHandler : MonoBehaviour {
             AdsHandler.instance.ShowShortAd(OnShortAdShown);
             LogHandler.instance.LoadAdMobAd();
             FacebookController.AdsShowed("UnityAds", true);
-            flagSum = false;
+            showAdMob = false;
           }
           else {
             LogHandler.instance.ShowUAdFlag = true;
@@ -3127,7 +3127,7 @@ public class GameHandler : MonoBehaviour {
 
         // The AdMob interstitial is the fallback whenever the other ad network was not shown this
         // time.
-        if (flagSum) {
+        if (showAdMob) {
           AdMobAndroid.displayInterstital();
           LogHandler.instance.LoadAdMobAd();
           FacebookController.AdsShowed("GoogleAds", true);
