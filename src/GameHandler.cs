@@ -3033,7 +3033,7 @@ public class GameHandler : MonoBehaviour {
             _targetAimId = 0;
           }
         }
-        _targetAimCoroutine = StartCoroutine(_onAimOnNextTarget(CameraJoint.transform.forward, (_currentBones[_targetAimId].transform.position - CameraJoint.transform.position).normalized));
+        _targetAimCoroutine = StartCoroutine(OnAimOnNextTarget(CameraJoint.transform.forward, (_currentBones[_targetAimId].transform.position - CameraJoint.transform.position).normalized));
       }
       else if (_targetAimPortal) { // Если кости собраны - наводимся на портал
         if (_targetAimCoroutine != null) {
@@ -3042,12 +3042,12 @@ public class GameHandler : MonoBehaviour {
 
         Belka.Stop();
         // Once all batteries are caught, the camera aims at the first portal.
-        _targetAimCoroutine = StartCoroutine(_onAimOnNextTarget(CameraJoint.transform.forward, (_levelPortals[0].MainEffect.transform.position - CameraJoint.transform.position).normalized));
+        _targetAimCoroutine = StartCoroutine(OnAimOnNextTarget(CameraJoint.transform.forward, (_levelPortals[0].MainEffect.transform.position - CameraJoint.transform.position).normalized));
       }
     }
   }
 
-  IEnumerator _onAimOnNextTarget (Vector3 from, Vector3 to) { // Плавное наведение камеры
+  IEnumerator OnAimOnNextTarget (Vector3 from, Vector3 to) { // Плавное наведение камеры
     float t = 0f;
     while (t < 1f) { 
       yield return null;
