@@ -1921,8 +1921,7 @@ public class GameHandler : MonoBehaviour {
   public void OnBorderTouched () {
     if (_currentLevel.Id >= 26) { // С 26-го уровня
       // From level 26 on, touching the border has a 5% chance to spawn a rocket.
-      float num = UnityEngine.Random.Range(0f, 1f);
-      if (num < 0.05f) { // С вероятностью 5%
+      if (UnityEngine.Random.Range(0f, 1f) < 0.05f) { // С вероятностью 5%
         SpawnerHandler.SpawnRocket(); // Спавним ракету
       }
     }
