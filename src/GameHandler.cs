@@ -1000,9 +1000,8 @@ public class GameHandler : MonoBehaviour {
   public void LaunchNewSegment () {
     _segmentColor = new Color(UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), UnityEngine.Random.Range(0f, 1f), 1f); // Рандомный цвет
 
-    int selectedSegmentIndex = 0;
     // This picks a random segment, but Initialize adds only one, so index 0 is always chosen.
-    selectedSegmentIndex = UnityEngine.Random.Range(0, _currentGameSegments.Count);
+    int selectedSegmentIndex = UnityEngine.Random.Range(0, _currentGameSegments.Count);
 
     SpawnerHandler.StartSpawn(_segmentColor, (SpawnMultiplierType) _currentGameSegments[selectedSegmentIndex].SpawnMultiplier, (SpawnShootType) _currentGameSegments[selectedSegmentIndex].SpawnShoot, (SpawnType) _currentGameSegments[selectedSegmentIndex].Spawn, _currentGameSegments[selectedSegmentIndex].DirectionsCount); // Запуск спавна по параметрам сегмента
     GridHandler.ChangeGridColor(_segmentColor); // Цвет сетки
@@ -3063,9 +3062,7 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void OnMenuButtonPressed () {
-    bool adReady = false;
-
-    adReady = AdMobAndroid.isInterstitalReady();
+    bool adReady = AdMobAndroid.isInterstitalReady();
     if (_currentLevel.Id > 3 && !LogHandler.instance.AdsOffFlag) {
       // The interstitial shows only from level 4 on, when ads are not switched off, and at most
       // once every 120 s.
@@ -3100,9 +3097,7 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void OnNextLevelButtonPressed () {
-    bool adReady = false;
-
-    adReady = AdMobAndroid.isInterstitalReady();
+    bool adReady = AdMobAndroid.isInterstitalReady();
     if (!LogHandler.instance.AdsOffFlag) {
       if (adReady && _currentLevel.Id > 3) {
         LogHandler.instance.AdsCounter++;
