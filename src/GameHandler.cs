@@ -424,7 +424,7 @@ public class GameHandler : MonoBehaviour {
       _gTutorialStep = 0; // Гравитационный шаг
     }
 
-    SpaceObject so = DatabaseHandler.Instance.GetLevelObject(LogHandler.instance.CurrentLevelId, 7); // Стартовая позиция персонажа
+    SpaceObject so = DatabaseHandler.Instance.GetLevelObject(LogHandler.instance.CurrentLevelId, (int) SpaceObjectType.BELKA); // Стартовая позиция персонажа
     if (so != null) { // Если объект найден
       // Only character 0 uses the stored X as is. All others are mirrored along X.
       if (LogHandler.instance.CurrentCharacterId == 0) { // Для первого персонажа - без отражения по X
@@ -2497,9 +2497,9 @@ public class GameHandler : MonoBehaviour {
     List<int> indices = new List<int>();
     int index = 0;
     for (int i = 0; i < spaceObjects.Count; i++) {
-      // Type 5 marks bone positions. The positions left over after the special batteries get plain
-      // bones in the loop below.
-      if (spaceObjects[i].TypeId == 5) {
+      // The BONE type marks bone positions. The positions left over after the special batteries get
+      // plain bones in the loop below.
+      if (spaceObjects[i].TypeId == (int) SpaceObjectType.BONE) {
         indices.Add(i); // Индексы позиций костей
       }
     }
@@ -2639,7 +2639,7 @@ public class GameHandler : MonoBehaviour {
 
   void LoadBonusObjects (List<ShopItemType> bonuses) { // Загрузка выбранных бонусов
     GameObject instObject;
-    List<SpaceObject> bonusObjects = DatabaseHandler.Instance.GetLevelObjects(LogHandler.instance.CurrentLevelId, 4); // Получение позиций бонусов
+    List<SpaceObject> bonusObjects = DatabaseHandler.Instance.GetLevelObjects(LogHandler.instance.CurrentLevelId, (int) SpaceObjectType.BONUS); // Получение позиций бонусов
 
     foreach (ShopItemType type in bonuses) {
       if (type == ShopItemType.ADDLIFE) { // Дополнительная жизнь
