@@ -816,9 +816,9 @@ public class GameHandler : MonoBehaviour {
 
   public void CheckGravity () { // Проверка гравитации
     // Index 5 is the gravity goal. It counts only while the portal is still closed.
-    if (!_portalOpenedFlag && _currentLevel.Scores[5] > 0) { // Портал не был открыт и цель по гравитации есть
-      Scores[5]++; // Инкремент счета
-      GameInterface.OnScoreValueChanged(5, Scores[5]);
+    if (!_portalOpenedFlag && _currentLevel.Scores[(int) ScoreType.GRAVITY] > 0) { // Портал не был открыт и цель по гравитации есть
+      Scores[(int) ScoreType.GRAVITY]++; // Инкремент счета
+      GameInterface.OnScoreValueChanged((int) ScoreType.GRAVITY, Scores[(int) ScoreType.GRAVITY]);
 
       if (!_portalOpenedFlag && CheckAims()) { // Если портала нет и цели выполнены
         OpenPortal(); // Открытие портала
@@ -1746,41 +1746,41 @@ public class GameHandler : MonoBehaviour {
       _comboCounter = 1; // В противном случае - константен.
     }
 
-    if (_currentLevel.Scores[0] > 0) { // Если есть цель по костям
+    if (_currentLevel.Scores[(int) ScoreType.BONES] > 0) { // Если есть цель по костям
       // Each catch adds multiplier times combo. For example, multiplier 2 on the third battery in
       // a row (combo 3) adds 6.
-      Scores[0] += ScoreMultiplier * _comboCounter;
-      GameInterface.OnScoreValueChanged(0, Scores[0]);
+      Scores[(int) ScoreType.BONES] += ScoreMultiplier * _comboCounter;
+      GameInterface.OnScoreValueChanged((int) ScoreType.BONES, Scores[(int) ScoreType.BONES]);
       if (!_portalOpenedFlag && CheckAims()) { // Если цели выполнены - открываем портал
         OpenPortal();
       }
-      else if (!_portalOpenedFlag && Scores[0] < BonesToCatch && _currentBones.Count == 1) { // Если костей для выполнения цели не осталось
+      else if (!_portalOpenedFlag && Scores[(int) ScoreType.BONES] < BonesToCatch && _currentBones.Count == 1) { // Если костей для выполнения цели не осталось
         ShowGameOver(4);
       }
     }
 
-    if (_currentLevel.Scores[4] > 0) { // Цель по двойным комбо
+    if (_currentLevel.Scores[(int) ScoreType.COMBOS] > 0) { // Цель по двойным комбо
       if (_comboCounter == 2) {
-        Scores[4]++;
-        GameInterface.OnScoreValueChanged(4, Scores[4]); // Интерфейс на обновление счета
+        Scores[(int) ScoreType.COMBOS]++;
+        GameInterface.OnScoreValueChanged((int) ScoreType.COMBOS, Scores[(int) ScoreType.COMBOS]); // Интерфейс на обновление счета
       }
       if (!_portalOpenedFlag && CheckAims()) {
         OpenPortal();
       }
-      else if (!_portalOpenedFlag && Scores[4] < _currentLevel.Scores[4] && _currentBones.Count == 1) {
+      else if (!_portalOpenedFlag && Scores[(int) ScoreType.COMBOS] < _currentLevel.Scores[(int) ScoreType.COMBOS] && _currentBones.Count == 1) {
         ShowGameOver(4);
       }
     }
 
-    if (_currentLevel.Scores[6] > 0) { // Цель по тройным комбо
+    if (_currentLevel.Scores[(int) ScoreType.TRIPLE_COMBOS] > 0) { // Цель по тройным комбо
       if (_comboCounter == 3) {
-        Scores[6]++;
-        GameInterface.OnScoreValueChanged(6, Scores[6]);
+        Scores[(int) ScoreType.TRIPLE_COMBOS]++;
+        GameInterface.OnScoreValueChanged((int) ScoreType.TRIPLE_COMBOS, Scores[(int) ScoreType.TRIPLE_COMBOS]);
       }
       if (!_portalOpenedFlag && CheckAims()) {
         OpenPortal();
       }
-      else if (!_portalOpenedFlag && Scores[6] < _currentLevel.Scores[6] && _currentBones.Count == 1) {
+      else if (!_portalOpenedFlag && Scores[(int) ScoreType.TRIPLE_COMBOS] < _currentLevel.Scores[(int) ScoreType.TRIPLE_COMBOS] && _currentBones.Count == 1) {
         ShowGameOver(4);
       }
     }
@@ -2805,7 +2805,7 @@ public class GameHandler : MonoBehaviour {
 
   public void OnBombTerminated () {
     // Index 1 is the bomb goal.
-    int index = 1;
+    int index = (int) ScoreType.MINES;
     if (_currentLevel.Scores[index] > 0) {
       Scores[index] += ScoreMultiplier;
       GameInterface.OnScoreValueChanged(index, Scores[index]);
@@ -2816,7 +2816,7 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void OnRocketTerminated () {
-    int index = 2; // Цель по ракетам
+    int index = (int) ScoreType.ROCKETS; // Цель по ракетам
     if (_currentLevel.Scores[index] > 0) {
       Scores[index] += ScoreMultiplier;
       GameInterface.OnScoreValueChanged(index, Scores[index]);
