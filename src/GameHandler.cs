@@ -1966,10 +1966,10 @@ public class GameHandler : MonoBehaviour {
       }
 
       if (_magnetFlag) { // Если флаг магнита взведен
-        int powerUpgrade; LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out powerUpgrade);
+        int powerLevel; LogHandler.instance.CurrentBonusUpgrades.TryGetValue(ShopItemType.MAGNETUPDATE_POWER, out powerLevel);
         // The strength is 1 + the upgrade level. When the upgrade is missing, TryGetValue leaves
-        // powerUpgrade at 0, which gives strength 1.
-        bone.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + powerUpgrade - 1);
+        // powerLevel at 0, which gives strength 1.
+        bone.GetComponent<BoneScript>().OnMagnetSwitchedState(true, 2 + powerLevel - 1);
       }
       else if (_antiMagnetFlag) {
         bone.GetComponent<BoneScript>().OnAntiMagnetSwitchedState(true);
