@@ -815,7 +815,7 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void CheckGravity () { // Проверка гравитации
-    // Index 5 is the gravity goal. It counts only while the portal is still closed.
+    // The gravity goal counts only while the portal is still closed.
     if (!_portalOpenedFlag && _currentLevel.Scores[(int) ScoreType.GRAVITY] > 0) { // Портал не был открыт и цель по гравитации есть
       Scores[(int) ScoreType.GRAVITY]++; // Инкремент счета
       GameInterface.OnScoreValueChanged((int) ScoreType.GRAVITY, Scores[(int) ScoreType.GRAVITY]);
@@ -2804,7 +2804,6 @@ public class GameHandler : MonoBehaviour {
   }
 
   public void OnBombTerminated () {
-    // Index 1 is the bomb goal.
     int index = (int) ScoreType.MINES;
     if (_currentLevel.Scores[index] > 0) {
       Scores[index] += ScoreMultiplier;
